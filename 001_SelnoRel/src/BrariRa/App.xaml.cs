@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace BrariRa
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Linq;
+using peldedex.WelvirelUsbProtocol;
+using peldedex.WelvirelUsbProtocol.Extensions;
+
+namespace SelnoRel.Device
+{
+    public class DevicePorts
+    {
+        public static IEnumerable<string> GetPf300ProDevices()
+        {
+            var portNames = SerialPort.GetPortNames();
+            // Select is lazy, so every enumeration of the result opens each port again, and ports
+            // failing IsInitialized are not closed here.
+            var serialPorts = portNames.Select(x => new
+            {
+                transport = SerialPortUtility.OpenPort(x),
+                name = x
+            });
+            // Keeps only ports whose transport opened and initialised; a null transport means the
+            // port could not be opened.
+            var available = serialPorts.Where(x => x.transport != null&&x.transport.IsInitialized()).Select(x=>x.name);
+      
+                var names = available;
+            return names;
+        }
+        public static IEnumerable<string> GeCitrextDevices()
+        {
+            // Returns every serial port name without checking what device is attached to it.
+            string[] portNames = SerialPort.GetPortNames();
+      
+            return portNames;
+        }
+    }
+}
