@@ -268,10 +268,10 @@ namespace Welvirel.Base.Remoting.Interfaces
             // Copies at most Count bytes; any rest of the array keeps its old content.
             for(int i=0;i < length; ++i)
             {
-                    // The position is not moved, so reading the same bytes again returns the same
-                    // data.
                     data[i] = m_data[m_position + i];
             }
+            // The position moves past the bytes read, so the next Pop reads what follows them.
+            m_position += length;
         }
 
         // dump data

@@ -1,0 +1,9 @@
+using System;
+
+namespace Welvirel.Base.Util
+{
+    public interface IdentifiableIfc
+    {
+        String Id { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Welvirel.Base.Util
+{
+    /// <summary>
+    /// Real threads and clock, or scheduled threads and simulated time for unit tests.
+    /// </summary>
+    public enum OperationMode
+    {
+        NORMAL_OPERATION,
+        UNITTEST_OPERATION
+    }
+}
