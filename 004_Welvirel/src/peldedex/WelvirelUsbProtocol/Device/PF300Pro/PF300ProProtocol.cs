@@ -1,7 +1,6 @@
 using peldedex.WelvirelUsbProtocol.Debug;
 using peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects;
 using peldedex.WelvirelUsbProtocol.EnumIdentifiers;
-using Welvirel.Base.Remoting.Exceptions;
 using Welvirel.Base.Remoting.Impl;
 using Welvirel.Base.Remoting.Interfaces;
 

@@ -1,5 +1,4 @@
 using Welvirel.Base.Remoting.Interfaces;
-using peldedex.WelvirelUsbProtocol.Citrex;
 using System;
 using peldedex.WelvirelUsbProtocol.EnumIdentifiers;
 using peldedex.WelvirelUsbProtocol.Debug;

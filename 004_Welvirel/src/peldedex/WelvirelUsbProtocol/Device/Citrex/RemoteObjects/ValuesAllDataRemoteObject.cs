@@ -1,5 +1,5 @@
 using peldedex.WelvirelUsbProtocol.Debug;
-using peldedex.WelvirelUsbProtocol.Citrex;
+using peldedex.WelvirelUsbProtocol.EnumIdentifiers;
 using Welvirel.Base.Remoting.Interfaces;
 using WelvirelUsbProtocol.Citrex;
 

@@ -113,7 +113,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             // The config and mode must be stored before Send, because Serialize reads both of
             // them.
             m_triggerConfigToSendData = config;
-            m_triggerMode = EnumIdentifiers.TriggerMode.Adult;
+            m_triggerMode = EnumIdentifiers.TriggerMode.ADULT;
             // i am not interested in current device value, just want to send the new config
             // so check if current value is different from what i want to send
             if (m_adultTrigger == null || !m_adultTrigger.Equals(m_triggerConfigToSendData))
@@ -129,7 +129,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
         public void SendTriggerConfigPediatric(TriggerConfig config)
         {
             m_triggerConfigToSendData = config;
-            m_triggerMode = EnumIdentifiers.TriggerMode.Pediatric;
+            m_triggerMode = EnumIdentifiers.TriggerMode.PEDIATRIC;
             // i am not interested in current device value, just want to send the new config
             // so check if current value is different from what i want to send
             if (m_pediatricTrigger == null || !m_pediatricTrigger.Equals(m_triggerConfigToSendData))
@@ -145,7 +145,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
         public void SendTriggerConfigHighFrequency(TriggerConfig config)
         {
             m_triggerConfigToSendData = config;
-            m_triggerMode = EnumIdentifiers.TriggerMode.HighFreq;
+            m_triggerMode = EnumIdentifiers.TriggerMode.HIGH_FREQUENCY;
             // i am not interested in current device value, just want to send the new config
             // so check if current value is different from what i want to send
             if (m_highFrequencyTrigger == null || !m_highFrequencyTrigger.Equals(m_triggerConfigToSendData))
@@ -174,15 +174,15 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             // set to true below.
             switch ((EnumIdentifiers.TriggerMode)type)
             {
-                case EnumIdentifiers.TriggerMode.Adult:
+                case EnumIdentifiers.TriggerMode.ADULT:
                     DeviceAdultTrigger = DeserializeTriggerConfigValues(serializer);
                     DebugOutput.WriteDebugMessage("adult trigger settings received", DebugLevel.Detail);
                     break;
-                case EnumIdentifiers.TriggerMode.Pediatric:
+                case EnumIdentifiers.TriggerMode.PEDIATRIC:
                     DevicePediatricTrigger = DeserializeTriggerConfigValues(serializer);
                     DebugOutput.WriteDebugMessage("pediatric trigger settings received", DebugLevel.Detail);
                     break;
-                case EnumIdentifiers.TriggerMode.HighFreq:
+                case EnumIdentifiers.TriggerMode.HIGH_FREQUENCY:
                     DeviceHighFrequencyTrigger = DeserializeTriggerConfigValues(serializer);
                     DebugOutput.WriteDebugMessage("high freq trigger settings received", DebugLevel.Detail);
                     break;
@@ -212,7 +212,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             // This is the reverse of the conversion in SerializeTriggerConfigValues. A flow of
             // 0.0005 m³/s × 60000 gives 30 L/min. Any non-flow signal is treated as pressure, so
             // 250 Pa / 100 gives 2.5 mbar.
-            if (config.StartSignal == EnumIdentifiers.TriggerSignal.Flow)
+            if (config.StartSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
                 part_f = part_f * M3PERS_TO_LPERMIN;
             else
                 part_f = part_f * PA_TO_MBAR;
@@ -227,7 +227,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             serializer.Pop(out part_f);
             // The end level is converted according to EndSignal, independently of the start
             // signal.
-            if (config.EndSignal == EnumIdentifiers.TriggerSignal.Flow)
+            if (config.EndSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
                 part_f = part_f * M3PERS_TO_LPERMIN;
             else
                 part_f = part_f * PA_TO_MBAR;
@@ -259,7 +259,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             float part_f = configToSerialize.StartLevel;
             // Levels go to the device in SI units. For flow, 30 L/min × 1/60000 gives 0.0005 m³/s.
             // Every other signal is taken as pressure, so 2.5 mbar × 100 gives 250 Pa.
-            if (configToSerialize.StartSignal == EnumIdentifiers.TriggerSignal.Flow)
+            if (configToSerialize.StartSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
                 part_f = part_f * LPERMIN_TO_M3PERS;
             else
                 part_f = part_f * MBAR_TO_PAR;
@@ -272,7 +272,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             part = (byte)configToSerialize.EndEdge; ;
             serializer.Push(part);
             part_f = configToSerialize.EndLevel;
-            if (configToSerialize.EndSignal == EnumIdentifiers.TriggerSignal.Flow)
+            if (configToSerialize.EndSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
                 part_f = part_f * LPERMIN_TO_M3PERS;
             else
                 part_f = part_f * MBAR_TO_PAR;
