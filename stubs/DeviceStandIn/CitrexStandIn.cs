@@ -20,12 +20,12 @@ namespace DeviceStandIn
 
         /// <summary>
         /// Where the value of each vm id stands in the settings block. The owner details and base
-        /// flow ids carry a selector byte that picks one of two places.
+        /// flow ids carry a selector byte that picks the second place or the first.
         /// </summary>
         private static readonly Dictionary<uint, int> s_offsets = new()
         {
-            { 0x0FB1, 0 }, { 0x0FB4, 1 }, { 0x0FB5, 5 }, { 0x0BC7, 49 }, { 0x0FB6, 58 }, { 0x0FB9, 59 }, { 0x0FB8, 60 },
-            { 0x0FB0, 61 }, { 0x0FAA, 62 }, { 0x0FAB, 63 }, { 0x0FAC, 64 }, { 0x1778, 68 }, { 0x0FC0, 79 }, { 0x0FC1, 80 },
+            { 0x0FB1, 0 }, { 0x0FB4, 1 }, { 0x0FB5, 5 }, { VM_OWNER_DETAILS, 9 }, { 0x0BC7, 49 }, { 0x0FB6, 58 }, { 0x0FB9, 59 }, { 0x0FB8, 60 },
+            { 0x0FB0, 61 }, { 0x0FAA, 62 }, { 0x0FAB, 63 }, { 0x0FAC, 64 }, { 0x1778, 68 }, { VM_BASEFLOW_SETTINGS, 72 }, { 0x0FC0, 79 }, { 0x0FC1, 80 },
             { 0x0BC0, 85 }, { 0x0FCF, 87 }
         };
 
@@ -100,16 +100,16 @@ namespace DeviceStandIn
                     break;
                 case DEVICE_CONFIG:
                     message.Pop(out uint vm);
-                    if (vm == VM_OWNER_DETAILS || vm == VM_BASEFLOW_SETTINGS)
+                    if (s_offsets.TryGetValue(vm, out int offset))
                     {
-                        message.Pop(out byte select);
-                        int offset = vm == VM_OWNER_DETAILS ? 9 + (1 - select) * OWNER_DETAILS_SIZE : 72 + select;
+                        if (vm == VM_OWNER_DETAILS || vm == VM_BASEFLOW_SETTINGS)
+                        {
+                            message.Pop(out byte select);
+                            offset += vm == VM_OWNER_DETAILS ? (1 - select) * OWNER_DETAILS_SIZE : select;
+                        }
+                        // the value is written at its place as long as it is, up to the block's end
                         byte[] value = Rest(message);
-                        Array.Copy(value, 0, m_deviceConfig, offset, vm == VM_OWNER_DETAILS ? OWNER_DETAILS_SIZE : value.Length);
-                    }
-                    else if (s_offsets.TryGetValue(vm, out int offset))
-                    {
-                        Rest(message).CopyTo(m_deviceConfig, offset);
+                        Array.Copy(value, 0, m_deviceConfig, offset, Math.Min(value.Length, m_deviceConfig.Length - offset));
                     }
                     Send(DEVICE_CONFIG, s => s.Push(m_deviceConfig));
                     break;

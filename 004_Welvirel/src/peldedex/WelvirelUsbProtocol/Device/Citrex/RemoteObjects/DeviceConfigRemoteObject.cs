@@ -719,7 +719,7 @@ public class DeviceConfigRemoteObject : RemoteObjectAbs, INotifyPropertyChanged
                         }
                         else
                         {
-                            serializer.Push(0);
+                            serializer.Push((byte)0);
                         }
                     }
                     break;
