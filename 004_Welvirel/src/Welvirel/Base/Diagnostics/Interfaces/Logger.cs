@@ -50,7 +50,9 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// <param name="category">Category to be used (e.g. 'General')</param>
     [Conditional("LOG_ALL")]
     [Conditional("LOG_DEFAULT")]
-    public static void Write(object message, string category) { }
+    public static void Write(object message, string category) {
+      Logger.WriteLog(new LogEntry() { Severity = TraceEventType.Information, Message = message.ToString(), Category = category, ExtendedProperties = null });
+    }
 
     /// <summary>
     /// Writes the error.
@@ -73,7 +75,9 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// <param name="message">Message object to log.</param>
     [Conditional("LOG_ALL")]
     [Conditional("LOG_ERRORS")]
-    public static void WriteError(object message) { }
+    public static void WriteError(object message) {
+      Logger.WriteLog(new LogEntry() { Severity = TraceEventType.Error, Message = message.ToString(), Category = "Error", ExtendedProperties = null });
+    }
 
     /// <summary>
     /// Writes the error.
@@ -95,8 +99,10 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     [Conditional("LOG_WARNINGS")]
     public static void WriteWarningOnce(object message) {
       // The registry is keyed by the caller's source file and line, so only the first call from
-      // each call site counts as new; the result is not used here and no entry is queued.
-      IsWriteOnceCallRegistered();
+      // each call site counts as new and writes the warning.
+      if (!IsWriteOnceCallRegistered()) {
+        Logger.WriteLog(new LogEntry() { Severity = TraceEventType.Warning, Message = message.ToString(), Category = "Warning", ExtendedProperties = null });
+      }
     }
 
     /// <summary>
@@ -107,7 +113,9 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     [Conditional("LOG_ALL")]
     [Conditional("LOG_WARNINGS")]
     public static void WriteWarningOnce(object message, Dictionary<String, Object> dictionary) {
-      IsWriteOnceCallRegistered();
+      if (!IsWriteOnceCallRegistered()) {
+        Logger.WriteLog(new LogEntry() { Severity = TraceEventType.Warning, Message = message.ToString(), Category = "Warning", ExtendedProperties = dictionary });
+      }
     }
 
     /// <summary>
@@ -117,7 +125,9 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// <param name="message">Message object to log.</param>
     [Conditional("LOG_WARNINGS")]
     [Conditional("LOG_ALL")]
-    public static void WriteWarning(object message) { }
+    public static void WriteWarning(object message) {
+      Logger.WriteLog(new LogEntry() { Severity = TraceEventType.Warning, Message = message.ToString(), Category = "Warning", ExtendedProperties = null });
+    }
 
     /// <summary>
     /// Writes the warning.
@@ -137,7 +147,9 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// <param name="message">Message object to log.</param>
     [Conditional("DEBUG")]
     [Conditional("LOG_ALL")]
-    public static void WriteDebug(object message) { }
+    public static void WriteDebug(object message) {
+      Logger.WriteLog(new LogEntry() { Severity = TraceEventType.Verbose, Message = message.ToString(), Category = "Debug", ExtendedProperties = null });
+    }
 
     /// <summary>
     /// Writes the debug.
