@@ -5,6 +5,7 @@ using System.Threading;
 using DeviceStandIn;
 using peldedex.WelvirelUsbProtocol;
 using peldedex.WelvirelUsbProtocol.EnumIdentifiers;
+using peldedex.WelvirelUsbProtocol.Extensions;
 using WelvirelUsbProtocol.Citrex;
 using WelvirelUsbProtocol.PF300Pro;
 
@@ -154,6 +155,18 @@ namespace Welvirel.Tests
             {
                 device.Disconnect();
             }
+        }
+
+        [Fact]
+        public void PortsAreFoundByOpeningThemAndAreClosedAgain()
+        {
+            using CitrexStandIn standIn = new();
+
+            System.IO.Ports.SerialPort port = SerialPortUtility.OpenPort(standIn.PortName);
+
+            Assert.True(port.IsInitialized());
+            Assert.False(port.IsOpen);
+            Assert.Null(SerialPortUtility.OpenPort("/dev/no-such-port"));
         }
 
         [Fact]

@@ -1035,9 +1035,9 @@ namespace SelnoRel
         [SuppressMessage("SonarLint", "S1172", Justification = "Suppress it, because we have to match the event delegate.")]
         private void CitrexTriggerSource_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Hides the detail fields for any source other than the item text "Internal". This
-            // runs for user changes and for programmatic selection alike.
-            if (CitrexTriggerSource.SelectedItem.ToString() != "Internal")
+            // Hides the detail fields for any source other than the name of TriggerSource.INTERNAL.
+            // This runs for user changes and for programmatic selection alike.
+            if (CitrexTriggerSource.SelectedItem.ToString() != TriggerSource.INTERNAL.ToString())
                 m_content!.CitrexSettings.IsVisibleCitrexTriggerSetting = Visibility.Hidden;
             else
                 m_content!.CitrexSettings.IsVisibleCitrexTriggerSetting = Visibility.Visible;
@@ -1348,8 +1348,8 @@ namespace SelnoRel
         private void DeviceTriggerSource_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Same rule as for the Citrex: the detail fields are visible only while the displayed
-            // source is "Internal".
-            if (DeviceTriggerSource.SelectedItem.ToString() != "Internal")
+            // source is the internal one.
+            if (DeviceTriggerSource.SelectedItem.ToString() != TriggerSource.INTERNAL.ToString())
                 m_content!.Pf300ProSettings.IsVisibleTriggerSetting = Visibility.Hidden;
             else
                 m_content!.Pf300ProSettings.IsVisibleTriggerSetting = Visibility.Visible;

@@ -1,4 +1,5 @@
 using peldedex.WelvirelUsbProtocol;
+using EnumIdentifiers = peldedex.WelvirelUsbProtocol.EnumIdentifiers;
 using peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects;
 using System;
 using System.Collections.Generic;
