@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using peldedex.WelvirelUsbProtocol.EnumIdentifiers;
 using Welvirel.Base.Remoting.Impl;
 using Welvirel.Base.Remoting.Interfaces;
 
@@ -90,6 +91,22 @@ namespace DeviceStandIn
             write(block);
             return block.DumpData();
         }
+
+        /// <summary>
+        /// A trigger block: internal source, rising flow start and falling flow end at the level.
+        /// </summary>
+        protected static byte[] TriggerBlock(float level) => Block(s =>
+        {
+            s.Push((byte)TriggerSource.INTERNAL);
+            s.Push((byte)TriggerSignal.AIRWAY_FLOW);
+            s.Push((byte)TriggerEdge.Rising);
+            s.Push(level);
+            s.Push((ushort)0);
+            s.Push((byte)TriggerSignal.AIRWAY_FLOW);
+            s.Push((byte)TriggerEdge.Falling);
+            s.Push(level);
+            s.Push((ushort)0);
+        });
 
         /// <summary>
         /// The unread rest of a message.

@@ -60,18 +60,7 @@ namespace DeviceStandIn
             s.Push((byte)CitrexVentilationParameterPressureSource.AirwayPressure);
         });
         // one block per trigger mode: adult, pediatric, high frequency
-        private readonly byte[][] m_triggerConfigs = Enumerable.Range(0, 3).Select(_ => Block(s =>
-        {
-            s.Push((byte)TriggerSource.INTERNAL);
-            s.Push((byte)TriggerSignal.AIRWAY_FLOW);
-            s.Push((byte)TriggerEdge.Rising);
-            s.Push(3f);
-            s.Push((ushort)0);
-            s.Push((byte)TriggerSignal.AIRWAY_FLOW);
-            s.Push((byte)TriggerEdge.Falling);
-            s.Push(3f);
-            s.Push((ushort)0);
-        })).ToArray();
+        private readonly byte[][] m_triggerConfigs = Enumerable.Range(0, 3).Select(_ => TriggerBlock(3f)).ToArray();
 
         protected override int DetectionId => (int)RemoteObjectIDs.RemoteObjectFlowDetection;
 

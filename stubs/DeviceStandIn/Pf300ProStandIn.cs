@@ -35,18 +35,7 @@ namespace DeviceStandIn
             s.Push((byte)UlfVolumeStandard.STP);
         });
         // one block per trigger mode; levels in SI units as on the wire (0.00005 m³/s = 3 L/min)
-        private readonly byte[][] m_triggerSettings = Enumerable.Range(0, 3).Select(_ => Block(s =>
-        {
-            s.Push((byte)TriggerSource.INTERNAL);
-            s.Push((byte)TriggerSignal.AIRWAY_FLOW);
-            s.Push((byte)TriggerEdge.Rising);
-            s.Push(0.00005f);
-            s.Push((ushort)0);
-            s.Push((byte)TriggerSignal.AIRWAY_FLOW);
-            s.Push((byte)TriggerEdge.Falling);
-            s.Push(0.00005f);
-            s.Push((ushort)0);
-        })).ToArray();
+        private readonly byte[][] m_triggerSettings = Enumerable.Range(0, 3).Select(_ => TriggerBlock(0.00005f)).ToArray();
 
         protected override int DetectionId => DEVICE_DETECTION;
 
