@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using DeviceStandIn;
 using peldedex.WelvirelUsbProtocol;
+using peldedex.WelvirelUsbProtocol.Device.Citrex;
 using peldedex.WelvirelUsbProtocol.EnumIdentifiers;
 using peldedex.WelvirelUsbProtocol.Extensions;
 using WelvirelUsbProtocol.Citrex;
@@ -158,6 +159,44 @@ namespace Welvirel.Tests
         }
 
         [Fact]
+        public void CitrexSavedMeasurementSettingsAreReadBackByASecondConnection()
+        {
+            using CitrexStandIn standIn = new();
+            Citrex device = new();
+            device.Connect(standIn.PortName);
+            device.DeviceConfigRemoteObject.RequestSettings();
+            WaitFor(() => device.DeviceConfigRemoteObject.SettingsReceived);
+
+            // as MainWindow.SetCitrexMeasurements, each changed from the stand-in's start value
+            device.DeviceConfigRemoteObject.SendVolumeStandard(VolumeStandard.STP);
+            device.DeviceConfigRemoteObject.SendGasType(CitrexGasType.HeliumO2);
+            device.DeviceConfigRemoteObject.SendFilterType(FilterType.Low);
+            device.DeviceConfigRemoteObject.SendHumidity(20f);
+            device.DeviceConfigRemoteObject.SendPressureCompensationType(SensorPressureCompensationType.Static);
+            device.DeviceConfigRemoteObject.SendVentilationParameterPressureSource(CitrexVentilationParameterPressureSource.ChannelPressure);
+            WaitFor(() => device.DeviceConfigRemoteObject.DeviceVentilationParameterPressureSource == CitrexVentilationParameterPressureSource.ChannelPressure);
+            device.Disconnect();
+
+            Citrex second = new();
+            second.Connect(standIn.PortName);
+            try
+            {
+                second.DeviceConfigRemoteObject.RequestSettings();
+                WaitFor(() => second.DeviceConfigRemoteObject.SettingsReceived);
+                Assert.Equal(VolumeStandard.STP, second.DeviceConfigRemoteObject.DeviceVolumeStandard);
+                Assert.Equal(CitrexGasType.HeliumO2, second.DeviceConfigRemoteObject.DeviceGasType);
+                Assert.Equal(FilterType.Low, second.DeviceConfigRemoteObject.DeviceFilterType);
+                Assert.Equal(20f, second.DeviceConfigRemoteObject.DeviceHumidity);
+                Assert.Equal(SensorPressureCompensationType.Static, second.DeviceConfigRemoteObject.DevicePressureCompensationType);
+                Assert.Equal(CitrexVentilationParameterPressureSource.ChannelPressure, second.DeviceConfigRemoteObject.DeviceVentilationParameterPressureSource);
+            }
+            finally
+            {
+                second.Disconnect();
+            }
+        }
+
+        [Fact]
         public void PortsAreFoundByOpeningThemAndAreClosedAgain()
         {
             using CitrexStandIn standIn = new();
@@ -193,6 +232,8 @@ namespace Welvirel.Tests
             device.ExceptionOccurred += (_, _) =>
             {
                 Interlocked.Increment(ref reports);
+                // as the window, which shows a message box first while the watchdog keeps ticking
+                Thread.Sleep(CitrexProtocol.DEVICE_DETECTION_INTERVAL * 5 / 2);
                 device.Disconnect();
             };
             device.Connect(standIn.PortName);
@@ -200,8 +241,8 @@ namespace Welvirel.Tests
 
             standIn.StopAnswering();
 
-            WaitFor(() => !device.IsConnected, 8000);
-            Thread.Sleep(2500);
+            WaitFor(() => !device.IsConnected, 12000);
+            Thread.Sleep(CitrexProtocol.DEVICE_DETECTION_INTERVAL);
             Assert.Equal(1, reports);
         }
     }

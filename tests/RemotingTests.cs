@@ -38,7 +38,7 @@ namespace Welvirel.Tests
         }
 
         /// <summary>
-        /// The wire between the two stacks; Corrupt flips the first byte of the next frame.
+        /// The wire between the two stacks; Corrupt flips a payload byte of the next frame, past the object id.
         /// </summary>
         private sealed class Wire : DataSenderIfc
         {
@@ -51,7 +51,7 @@ namespace Welvirel.Tests
                 Frames.Add(sendData);
                 if (Corrupt)
                 {
-                    sendData[0] ^= 0x01;
+                    sendData[6] ^= 0x01;
                 }
                 Receiver.OnDataReceived(sendData);
             }
