@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Welvirel.Base.Diagnostics.Interfaces;
 
 namespace Welvirel.Tests
@@ -24,6 +25,11 @@ namespace Welvirel.Tests
             public RecordingLogger Default;
 
             protected override LoggerIfc CreateDefaultLogger() => Default = new RecordingLogger();
+        }
+
+        private sealed class ThrowingLogger : LoggerIfc
+        {
+            public void WriteEntry(LogEntry entry) => throw new InvalidOperationException();
         }
 
         private readonly Service m_service = new();
@@ -74,6 +80,16 @@ namespace Welvirel.Tests
             m_service.WriteEntry(new LogEntry("once", "General", TraceEventType.Information, null));
 
             Assert.Equal(new[] { "Warning warning don't register the same logger twice", "Information General once" }, Written(m_second, 2));
+        }
+
+        [Fact]
+        public void LoggerThatThrowsLeavesTheLoggersOpenToChange()
+        {
+            Service service = new();
+            service.AddLogger(new ThrowingLogger());
+
+            Assert.Throws<InvalidOperationException>(() => service.WriteEntry(new LogEntry("lost", "General", TraceEventType.Information, null)));
+            Assert.True(Task.Run(() => service.AddLogger(m_second)).Wait(5000));
         }
     }
 

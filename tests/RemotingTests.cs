@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using Welvirel.Base.Remoting.Impl;
 using Welvirel.Base.Remoting.Interfaces;
 
@@ -57,6 +58,16 @@ namespace Welvirel.Tests
             }
         }
 
+        /// <summary>
+        /// A user interface thread that runs posted calls only when the test says so.
+        /// </summary>
+        private sealed class QueuedContext : SynchronizationContext
+        {
+            public readonly Queue<(SendOrPostCallback Call, object State)> Posted = new();
+
+            public override void Post(SendOrPostCallback d, object state) => Posted.Enqueue((d, state));
+        }
+
         private readonly Wire m_wire = new();
         private readonly LightweightRemotingService m_sender = new(null);
         private readonly LightweightRemotingService m_receiver = new(null);
@@ -111,6 +122,38 @@ namespace Welvirel.Tests
 
             Assert.Single(m_wire.Frames);
             Assert.Equal(0, received.Received);
+        }
+
+        private static byte[] Frame(int id, int number)
+        {
+            List<byte> bytes = new();
+            Serializer serializer = new(bytes);
+            serializer.Push(id);
+            serializer.Push(new byte[4]);
+            serializer.Push(number);
+            serializer.Push(1f);
+            return bytes.ToArray();
+        }
+
+        [Fact]
+        public void FramesPostedToTheUserInterfaceKeepTheirOwnObjectAndData()
+        {
+            QueuedContext ui = new();
+            LightweightRemotingService receiver = new(ui);
+            Probe first = new(7);
+            Probe second = new(8);
+            receiver.Add(first);
+            receiver.Add(second);
+
+            receiver.OnDataReceived(Frame(7, 1));
+            receiver.OnDataReceived(Frame(8, 2));
+            while (ui.Posted.TryDequeue(out var post))
+            {
+                post.Call(post.State);
+            }
+
+            Assert.Equal((1, 1), (first.Received, first.Number));
+            Assert.Equal((1, 2), (second.Received, second.Number));
         }
     }
 }

@@ -92,10 +92,34 @@ namespace Welvirel.Tests
                 ThreadScheduler.Instance.Run(4);
                 Assert.False(timeout.IsTimeOut);
                 b.Stop();
+                Assert.True(b.IsStopRequested);
                 ThreadScheduler.Instance.Run(1);
 
                 Assert.True(timeout.IsTimeOut);
                 Assert.Equal(new[] { "a", "b", "a", "b", "a" }, steps);
+            }
+            finally
+            {
+                OperationModeSwitcher.SwitchThreadingOperationMode(OperationMode.NORMAL_OPERATION);
+                ThreadScheduler.ReleaseInstance();
+            }
+        }
+
+        [Fact]
+        public void ThreadStartedByScheduledWorkJoinsTheRun()
+        {
+            OperationModeSwitcher.SwitchThreadingOperationMode(OperationMode.UNITTEST_OPERATION);
+            try
+            {
+                ThreadScheduler.ReleaseInstance();
+                List<string> steps = new();
+                ThreadWrapper c = new("c", () => { }, () => steps.Add("c"));
+                ThreadWrapper a = new("a", () => { }, () => { steps.Add("a"); c.Start(); });
+                a.Start();
+
+                ThreadScheduler.Instance.Run(3);
+
+                Assert.Equal(new[] { "a", "a", "c" }, steps);
             }
             finally
             {

@@ -18,6 +18,9 @@ namespace Welvirel.Base.Util
         
         private Dictionary<String, UnitTestThread> m_scheduledThreads;
 
+        // Set when a thread is added or removed, because that invalidates a running enumerator.
+        private Boolean m_isScheduleChanged;
+
         public static ThreadScheduler Instance 
         {
             get
@@ -63,8 +66,9 @@ namespace Welvirel.Base.Util
                 if(m_scheduledThreads.Count > 0)
                 {
                     // complete iteration in all situations (end of list, add/remove elements to/from list)
-                    if (!iter.MoveNext())
+                    if (m_isScheduleChanged || !iter.MoveNext())
                     {
+                        m_isScheduleChanged = false;
                         iter = m_scheduledThreads.Values.GetEnumerator();
                         // iterator invalid repair it!
                         iter.MoveNext();
@@ -88,6 +92,7 @@ namespace Welvirel.Base.Util
             Check.AssertException(!m_scheduledThreads.ContainsKey(thread.Id), "don't insert tasks twice");
 
             m_scheduledThreads.Add(thread.Id, thread);
+            m_isScheduleChanged = true;
         }
         
         internal void RemoveThread(UnitTestThread thread)
@@ -95,6 +100,7 @@ namespace Welvirel.Base.Util
             Check.AssertException(m_scheduledThreads.ContainsKey(thread.Id), "don't remove tasks twice");
 
             m_scheduledThreads.Remove(thread.Id);
+            m_isScheduleChanged = true;
         }
 
         private ThreadScheduler()

@@ -11,6 +11,9 @@ namespace Welvirel.Base.Util
     {
         private ThreadAbs m_thread;
 
+        // Kept here, because Stop clears the inner thread that holds the request.
+        private Boolean m_isStopRequested;
+
         public ThreadAbs InnerThread
         {
             get { return m_thread; }
@@ -18,8 +21,8 @@ namespace Welvirel.Base.Util
 
         public override Boolean IsStopRequested
         {
-            // False when no inner thread exists, including after Stop.
-            get { return this.m_thread != null && this.m_thread.IsStopRequested; }
+            // True from Stop until the next Start.
+            get { return this.m_isStopRequested || (this.m_thread != null && this.m_thread.IsStopRequested); }
         }
 
         public ThreadWrapper(String id, ThreadStart run, DoWork doWork) : base(id, run, doWork)
@@ -34,6 +37,8 @@ namespace Welvirel.Base.Util
         /// </summary>
         public override void Start()
         {
+            m_isStopRequested = false;
+
             // only start if thread hasn't been already started
             if (m_thread == null)
             {
@@ -47,6 +52,8 @@ namespace Welvirel.Base.Util
 
         public override void Stop()
         {
+            m_isStopRequested = true;
+
             if (m_thread != null)
             {
                 // request thread termination

@@ -220,28 +220,29 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// </summary>
     public static void StartLogger() {
 
-      // The check and the set of s_isStarted are not locked, so callers must not race StartLogger
-      // against the first WriteLog.
-      if (!s_isStarted) {
-        s_isStopRequested = false;
-        s_worker = new Thread(new ThreadStart(Logger.Run));
+      // The check and the set of s_isStarted share one lock, so two first writes start one worker.
+      lock (s_queue) {
+        if (!s_isStarted) {
+          s_isStopRequested = false;
+          s_worker = new Thread(new ThreadStart(Logger.Run));
 
-        // Clearing here lets each call site of WriteWarningOnce register itself again after a
-        // restart.
-        lock (Logger.s_messageRegistry) {
-          Logger.s_messageRegistry.Clear();
+          // Clearing here lets each call site of WriteWarningOnce register itself again after a
+          // restart.
+          lock (Logger.s_messageRegistry) {
+            Logger.s_messageRegistry.Clear();
+          }
+
+          // The event is created before Start, because Run waits on it as its first step.
+          s_newItemEvent = new ManualResetEvent(false);
+          s_worker.Name = "Welvirel.Base.Diagnostics.Interfaces.Logger - Worker Thread";
+          // Lowest priority and a background thread let logging never hold up the device traffic or
+          // keep the process alive at exit.
+          s_worker.Priority = ThreadPriority.Lowest;
+          s_worker.IsBackground = true;
+          s_worker.Start();
+
+          s_isStarted = true;
         }
-
-        // The event is created before Start, because Run waits on it as its first step.
-        s_newItemEvent = new ManualResetEvent(false);
-        s_worker.Name = "Welvirel.Base.Diagnostics.Interfaces.Logger - Worker Thread";
-        // Lowest priority and a background thread let logging never hold up the device traffic or
-        // keep the process alive at exit.
-        s_worker.Priority = ThreadPriority.Lowest;
-        s_worker.IsBackground = true;
-        s_worker.Start();
-
-        s_isStarted = true;
       }
     }
 
@@ -252,9 +253,10 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
       // The worker keeps running until the queue is empty once a stop is requested; Set wakes it
       // if it is waiting.
       s_isStopRequested = true;
-      s_newItemEvent.Set();
+      // Before the first entry there is no event and no worker to stop.
+      s_newItemEvent?.Set();
       // Waits at most 100 ms, so entries still queued after that may never be written.
-      s_worker.Join(100);
+      s_worker?.Join(100);
     }
 
     #endregion
@@ -318,8 +320,8 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
 
       lock (s_queue) {
 
-        // With a limit of 200 the queue can hold 201 entries; once it is full a new entry is
-        // dropped and the oldest one is removed as well.
+        // With a limit of 200 the queue can hold 201 entries; once it is full the oldest entry
+        // makes room for the new one.
         if (s_queue.Count <= Logger.MAX_LOG_QUEUE_SIZE) {
           s_queue.Enqueue(logEntry);
           s_newItemEvent.Set();
@@ -327,6 +329,7 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
         else {
           // Discard first entry, because the logging queue is full.
           s_queue.Dequeue();
+          s_queue.Enqueue(logEntry);
         }
       }
     }

@@ -36,14 +36,15 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// </summary>
     /// <param name="logger">the logger to be added</param>
     public void AddLogger(LoggerIfc logger) {
-      // Contains is checked outside the writer lock, so two threads adding the same logger at once
-      // can both add it.
+      // Contains is checked inside the writer lock, so two threads adding the same logger at once
+      // add it once.
+      m_lock.AcquireWriterLock(-1);
       if (!m_loggerList.Contains(logger)) {
-        m_lock.AcquireWriterLock(-1);
         m_loggerList.Add(logger);
         m_lock.ReleaseWriterLock();
       }
       else {
+        m_lock.ReleaseWriterLock();
         // A duplicate is reported through the loggers already registered and is not thrown as an
         // exception.
         LogEntry logEntry = new LogEntry("don't register the same logger twice", "warning", TraceEventType.Warning, null);
@@ -56,12 +57,13 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// </summary>
     /// <param name="logger">the logger to be removed</param>
     public void RemoveLogger(LoggerIfc logger) {
+      m_lock.AcquireWriterLock(-1);
       if (m_loggerList.Contains(logger)) {
-        m_lock.AcquireWriterLock(-1);
         m_loggerList.Remove(logger);
         m_lock.ReleaseWriterLock();
       }
       else {
+        m_lock.ReleaseWriterLock();
         LogEntry logEntry = new LogEntry("the given logger doesn't exist in the logger collection", "warning", TraceEventType.Warning, null);
         WriteEntry(logEntry);
       }
@@ -84,15 +86,18 @@ namespace Welvirel.Base.Diagnostics.Interfaces {
     /// </summary>
     /// <param name="entry">all information to create a log output</param>
     public void WriteEntry(LogEntry entry) {
-      // If a logger throws, the reader lock is never released, and every later AddLogger or
-      // RemoveLogger waits forever.
+      // The reader lock is released in finally, so a logger that throws does not block a later
+      // AddLogger or RemoveLogger.
       m_lock.AcquireReaderLock(-1);
 
-      foreach (LoggerIfc logger in m_loggerList) {
-        logger.WriteEntry(entry);
+      try {
+        foreach (LoggerIfc logger in m_loggerList) {
+          logger.WriteEntry(entry);
+        }
       }
-
-      m_lock.ReleaseReaderLock();
+      finally {
+        m_lock.ReleaseReaderLock();
+      }
     }
 
     #endregion

@@ -1,4 +1,5 @@
 namespace Welvirel.Base.Remoting.Impl {
+  using System;
   using System.Collections.Generic;
 
   using Welvirel.Base.Remoting.Interfaces;
@@ -109,9 +110,8 @@ namespace Welvirel.Base.Remoting.Impl {
     private void CallReceive(int remoteObjectId, Serializer serializer) {
       this.m_dictionaryLock.AcquireReaderLock(-1);
       this.m_remoteObject = null;
-      // The target and the serializer are kept in fields so Call can get them through Post;
-      // another frame arriving before a posted Call runs overwrites them, so the earlier message
-      // goes to the newer object.
+      // The target and the serializer are handed to Call as its state, so a frame arriving before
+      // a posted Call runs does not change what that Call delivers.
       this.m_serializer = serializer;
       // check the ui dictionary
       bool isUiExecution = this.m_uiDictionary.TryGetValue(remoteObjectId, out this.m_remoteObject);
@@ -124,20 +124,21 @@ namespace Welvirel.Base.Remoting.Impl {
 
       if (isUiExecution) {
         // implementation for single ui thread
-        this.m_uiContext.Post(this.Call, null);
+        this.m_uiContext.Post(this.Call, Tuple.Create(this.m_remoteObject, this.m_serializer));
         return;
       }
 
       if (isReceiverExecution) {
         // Runs right here on the receiving thread, so OnReceive blocks any further reading until
         // it returns.
-        this.Call(null);
+        this.Call(Tuple.Create(this.m_remoteObject, this.m_serializer));
         return;
       }
     }
 
     private void Call(object state) {
-      this.m_remoteObject.OnReceive(this.m_serializer);
+      Tuple<RemoteObjectIfc, Serializer> call = (Tuple<RemoteObjectIfc, Serializer>)state;
+      call.Item1.OnReceive(call.Item2);
     }
 
     private bool IsAdded(int remoteId, out RemoteObjectIfc remoteObject) {

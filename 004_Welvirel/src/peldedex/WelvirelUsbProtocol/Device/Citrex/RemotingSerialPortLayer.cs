@@ -107,7 +107,8 @@ namespace peldedex.WelvirelUsbProtocol.Device.Citrex
                         // wait for the next pass.
                         int rxBytes = m_serialPort.BytesToRead;
                         byte[] rxBuf = new byte[rxBytes];
-                        m_serialPort.Read(rxBuf, 0, rxBytes);
+                        // Read may return fewer bytes than asked for; only those are handed on.
+                        Array.Resize(ref rxBuf, m_serialPort.Read(rxBuf, 0, rxBytes));
                         m_upperLevelReceiver.OnDataReceived(rxBuf);
                         // Buffering the new bytes comes before parsing them, so a packet split
                         // across reads can be completed.

@@ -118,7 +118,8 @@ internal class RemotingSerialPortLayer : DataSenderIfc
                     // even if more bytes arrive meanwhile.
                     int readCount = m_serialPort.BytesToRead;
                     byte[] data = new byte[readCount];
-                    m_serialPort.Read(data, 0, readCount);
+                    // Read may return fewer bytes than asked for; only those are handed on.
+                    Array.Resize(ref data, m_serialPort.Read(data, 0, readCount));
                     m_upperLevelReceiver.OnDataReceived(data);
                     m_upperLevelReceiver.ProceedReceive();
                 }
