@@ -853,86 +853,94 @@ namespace SelnoRel
             m_activeSaving = true;
             // Each setting is sent as its own command, in this order. A change echoed by an
             // earlier command is ignored because m_activeSaving is still set.
-            Dispatcher.Invoke(() =>
+            try
             {
-                // Set the calibration mode.
-                foreach (VolumeStandard calibration in Enum.GetValues(typeof(VolumeStandard)))
+                Dispatcher.Invoke(() =>
                 {
-                    if (calibration.ToString() == DeviceVolumeStandard.SelectedValue.ToString())
+                    // Set the calibration mode.
+                    foreach (VolumeStandard calibration in Enum.GetValues(typeof(VolumeStandard)))
                     {
-                        // break stops at the first match. Enum names are unique, so at most one
-                        // command is sent per setting.
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVolumeStandard(calibration);
-                        break;
+                        if (calibration.ToString() == DeviceVolumeStandard.SelectedValue.ToString())
+                        {
+                            // break stops at the first match. Enum names are unique, so at most one
+                            // command is sent per setting.
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVolumeStandard(calibration);
+                            break;
+                        }
                     }
-                }
 
-                // Set the GAS mode.
-                foreach (Pf300ProGasType gasType in Enum.GetValues(typeof(Pf300ProGasType)))
-                {
-                    if (gasType.ToString() == DeviceGasType.SelectedValue.ToString())
+                    // Set the GAS mode.
+                    foreach (Pf300ProGasType gasType in Enum.GetValues(typeof(Pf300ProGasType)))
                     {
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendGasType(gasType);
-                        break;
+                        if (gasType.ToString() == DeviceGasType.SelectedValue.ToString())
+                        {
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendGasType(gasType);
+                            break;
+                        }
                     }
-                }
 
-                // Set the ULF volume standard.
-                foreach (UlfVolumeStandard ulfVolumeStandard in Enum.GetValues(typeof(UlfVolumeStandard)))
-                {
-                    if (ulfVolumeStandard.ToString() == DeviceUlfVolumeStandard.SelectedValue.ToString())
+                    // Set the ULF volume standard.
+                    foreach (UlfVolumeStandard ulfVolumeStandard in Enum.GetValues(typeof(UlfVolumeStandard)))
                     {
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendUlfVolumeStandard(ulfVolumeStandard);
-                        break;
+                        if (ulfVolumeStandard.ToString() == DeviceUlfVolumeStandard.SelectedValue.ToString())
+                        {
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendUlfVolumeStandard(ulfVolumeStandard);
+                            break;
+                        }
                     }
-                }
 
-                foreach (UlfGasType ulfGasType in Enum.GetValues(typeof(UlfGasType)))
-                {
-                    if (ulfGasType.ToString() == DeviceUlfGasType.SelectedValue.ToString())
+                    foreach (UlfGasType ulfGasType in Enum.GetValues(typeof(UlfGasType)))
                     {
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendUlfGasType(ulfGasType);
-                        break;
+                        if (ulfGasType.ToString() == DeviceUlfGasType.SelectedValue.ToString())
+                        {
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendUlfGasType(ulfGasType);
+                            break;
+                        }
                     }
-                }
 
-                // Set the mainstream filter type.
-                foreach (FilterType filterType in Enum.GetValues(typeof(FilterType)))
-                {
-                    if (filterType.ToString() == DeviceFilterType.SelectedValue.ToString())
+                    // Set the mainstream filter type.
+                    foreach (FilterType filterType in Enum.GetValues(typeof(FilterType)))
                     {
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendFilterType(filterType);
-                        break;
+                        if (filterType.ToString() == DeviceFilterType.SelectedValue.ToString())
+                        {
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendFilterType(filterType);
+                            break;
+                        }
                     }
-                }
 
-                // Set the ventilation parameter pressure source.
-                foreach (Pf300ProVentilationParameterPressureSource Source in Enum.GetValues(typeof(Pf300ProVentilationParameterPressureSource)))
-                {
-                    if (Source.ToString() == DeviceVentilationParameterPressureSource.SelectedValue.ToString())
+                    // Set the ventilation parameter pressure source.
+                    foreach (Pf300ProVentilationParameterPressureSource Source in Enum.GetValues(typeof(Pf300ProVentilationParameterPressureSource)))
                     {
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVentilationParameterPressureSource(Source);
-                        break;
+                        if (Source.ToString() == DeviceVentilationParameterPressureSource.SelectedValue.ToString())
+                        {
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVentilationParameterPressureSource(Source);
+                            break;
+                        }
                     }
-                }
-                foreach (BaseFlowMode baseFlowMode in Enum.GetValues(typeof(BaseFlowMode)))
-                {
-                    if (baseFlowMode.ToString() == DeviceBaseFlowMode.SelectedValue.ToString())
+                    foreach (BaseFlowMode baseFlowMode in Enum.GetValues(typeof(BaseFlowMode)))
                     {
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendBaseFlowEnabled(baseFlowMode);
-                        break;
+                        if (baseFlowMode.ToString() == DeviceBaseFlowMode.SelectedValue.ToString())
+                        {
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendBaseFlowEnabled(baseFlowMode);
+                            break;
+                        }
                     }
-                }
-                // float.Parse uses the current culture and throws on text that is not a number.
-                // Unlike the Citrex saves, this handler does not catch that, and the exception is
-                // left to propagate.
-                m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendBaseFlowValue(float.Parse(DeviceBaseFlowValue.Text));
-                m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendGasTypeOxygenConcentration(float.Parse(DeviceGasTypeOxygenConcentration.Text));
-                // Cleared before the last command. Only the echo of the dynamic pressure
-                // compensation change, and anything after it, refreshes the form.
+                    // float.Parse uses the current culture and throws on text that is not a number;
+                    // the catch below ends the save there, as in the Citrex saves.
+                    m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendBaseFlowValue(float.Parse(DeviceBaseFlowValue.Text));
+                    m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendGasTypeOxygenConcentration(float.Parse(DeviceGasTypeOxygenConcentration.Text));
+                    // Cleared before the last command. Only the echo of the dynamic pressure
+                    // compensation change, and anything after it, refreshes the form.
+                    m_activeSaving = false;
+                    m_content.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendDynamicPressureCompensationEnabled(DynamicPressureCompensationEnabled.IsChecked == true);
+                });
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine(ex.Message);
+                // The save stopped early, so device updates refresh the form again.
                 m_activeSaving = false;
-                m_content.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendDynamicPressureCompensationEnabled(DynamicPressureCompensationEnabled.IsChecked == true);
-            });
+            }
         }
         /// <summary>
         /// Event handler, if the user wants to save the settings for trigger.
@@ -1029,7 +1037,16 @@ namespace SelnoRel
             // Set outside Callback, before Dispatcher.Invoke. The mode command sent first inside
             // Callback is therefore already covered by the flag.
             m_activeSaving = true;
-            Dispatcher.Invoke(Callback);
+            try
+            {
+                Dispatcher.Invoke(Callback);
+            }
+            catch (Exception ex)
+            {
+                // A level or delay that is not a number ends the save before the block is sent.
+                Debug.WriteLine(ex.Message);
+                m_activeSaving = false;
+            }
         }
 
         [SuppressMessage("SonarLint", "S1172", Justification = "Suppress it, because we have to match the event delegate.")]
@@ -1137,7 +1154,16 @@ namespace SelnoRel
             }
 
             m_activeSaving = true;
-            Dispatcher.Invoke(Callback);
+            try
+            {
+                Dispatcher.Invoke(Callback);
+            }
+            catch (Exception ex)
+            {
+                // A level or delay that is not a number ends the save before the block is sent.
+                Debug.WriteLine(ex.Message);
+                m_activeSaving = false;
+            }
         }
         /// <summary>
         /// Event handler, if the user wants to save the settings for measurement.
@@ -1213,7 +1239,8 @@ namespace SelnoRel
             }
             catch (Exception ex){
                 Debug.WriteLine(ex.Message);
-                // Nothing to do.
+                // The save stopped early, so device updates refresh the form again.
+                m_activeSaving = false;
             }
         }
 
@@ -1278,7 +1305,8 @@ namespace SelnoRel
             catch (Exception ex)
             {
                 Debug.WriteLine(ex.Message);
-                // Nothing to do.
+                // The save stopped early, so device updates refresh the form again.
+                m_activeSaving = false;
             }
         }
 

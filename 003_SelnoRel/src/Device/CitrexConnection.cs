@@ -34,16 +34,18 @@ namespace SelnoRel.Device {
     /// </summary>
     /// <returns>A list of interface path names.</returns>
     public static IEnumerable<string> GetCitrexDevices() {
-      try {
-        Thread thread = new(() => {
+      // The try is inside the thread, because an exception on the thread does not reach the
+      // caller.
+      Thread thread = new(() => {
+        try {
           m_citrexDevices = DevicePorts.GeCitrextDevices();
-        });
-        thread.Start();
-        // Join blocks the caller until enumeration ends, so the call stays synchronous.
-        thread.Join();
-      } catch (Exception e) {
-        Debug.WriteLine(e.Message);
-      }
+        } catch (Exception e) {
+          Debug.WriteLine(e.Message);
+        }
+      });
+      thread.Start();
+      // Join blocks the caller until enumeration ends, so the call stays synchronous.
+      thread.Join();
       return m_citrexDevices;
     }
 

@@ -11,8 +11,7 @@ namespace SelnoRel.Device
         public static IEnumerable<string> GetPf300ProDevices()
         {
             var portNames = SerialPort.GetPortNames();
-            // Select is lazy, so every enumeration of the result opens each port again, and ports
-            // failing IsInitialized are not closed here.
+            // ToList below opens each port once, and IsInitialized closes it again.
             var serialPorts = portNames.Select(x => new
             {
                 transport = SerialPortUtility.OpenPort(x),
@@ -22,7 +21,7 @@ namespace SelnoRel.Device
             // port could not be opened.
             var available = serialPorts.Where(x => x.transport != null&&x.transport.IsInitialized()).Select(x=>x.name);
       
-                var names = available;
+                var names = available.ToList();
             return names;
         }
         public static IEnumerable<string> GeCitrextDevices()

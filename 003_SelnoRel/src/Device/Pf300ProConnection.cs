@@ -36,16 +36,18 @@ namespace SelnoRel.Device {
     /// </summary>
     /// <returns>A list of interface path names.</returns>
     public static IEnumerable<string> GetPf300ProDevices() {
-      try {
-        Thread thread = new(() => {
+      // The try is inside the thread, because an exception on the thread does not reach the
+      // caller.
+      Thread thread = new(() => {
+        try {
           m_pf300ProDevices = DevicePorts.GetPf300ProDevices();
-        });
-        thread.Start();
-        // The caller waits here until the device lookup thread completes.
-        thread.Join();
-      } catch (Exception e) {
-        Debug.WriteLine(e.Message);
-      }
+        } catch (Exception e) {
+          Debug.WriteLine(e.Message);
+        }
+      });
+      thread.Start();
+      // The caller waits here until the device lookup thread completes.
+      thread.Join();
       return m_pf300ProDevices;
     }
 
