@@ -49,8 +49,8 @@ namespace SelnoRel.Device
         /// <returns></returns>
         public static Citrex Connect()
         {
-            // Connect only opens when nothing is held; a held instance is returned as is, even if
-            // its earlier Open failed.
+            // Connect only opens when nothing is held; an instance whose Open fails is not held,
+            // so the next Connect tries again.
             if (_Citrex == null)
             {
                 _Citrex = Citrex.CreateInstance();
@@ -79,10 +79,13 @@ namespace SelnoRel.Device
                             Settings.Default.Save();
                         }
                     }
+                    else
+                    {
+                        _Citrex = null;
+                    }
                 }
             }
-            // May be null when CreateInstance fails, and is non-null but not open when Open fails,
-            // so callers cannot take a non-null result as a live connection.
+            // Null when CreateInstance or Open fails.
             return _Citrex;
         }
 

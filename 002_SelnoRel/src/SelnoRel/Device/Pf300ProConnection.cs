@@ -50,8 +50,8 @@ namespace SelnoRel.Device
         /// <returns></returns>
         public static FlowAnalyserPro Connect()
         {
-            // Connect only opens when nothing is held; a held instance is returned as is, even if
-            // its earlier Open failed.
+            // Connect only opens when nothing is held; an instance whose Open fails is not held,
+            // so the next Connect tries again.
             if (_FlowAnalyserPro == null)
             {
                 _FlowAnalyserPro = FlowAnalyserPro.CreateInstance();
@@ -84,9 +84,13 @@ namespace SelnoRel.Device
                             Settings.Default.Save();
                         }
                     }
+                    else
+                    {
+                        _FlowAnalyserPro = null;
+                    }
                 }
             }
-            // May be null when CreateInstance fails, and is non-null but not open when Open fails.
+            // Null when CreateInstance or Open fails.
             return _FlowAnalyserPro;
         }
 
