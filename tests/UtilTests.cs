@@ -75,13 +75,26 @@ namespace Welvirel.Tests
     [Collection(nameof(OperationModeCollection))]
     public class ThreadTests
     {
-        [Fact]
-        public void UnitTestThreadsAreSteppedInTurnOnSimulatedTime()
+        private static void InUnitTestOperation(Action test)
         {
             OperationModeSwitcher.SwitchThreadingOperationMode(OperationMode.UNITTEST_OPERATION);
             try
             {
                 ThreadScheduler.ReleaseInstance();
+                test();
+            }
+            finally
+            {
+                OperationModeSwitcher.SwitchThreadingOperationMode(OperationMode.NORMAL_OPERATION);
+                ThreadScheduler.ReleaseInstance();
+            }
+        }
+
+        [Fact]
+        public void UnitTestThreadsAreSteppedInTurnOnSimulatedTime()
+        {
+            InUnitTestOperation(() =>
+            {
                 List<string> steps = new();
                 ThreadWrapper a = new("a", () => { }, () => steps.Add("a"));
                 ThreadWrapper b = new("b", () => { }, () => steps.Add("b"));
@@ -97,21 +110,14 @@ namespace Welvirel.Tests
 
                 Assert.True(timeout.IsTimeOut);
                 Assert.Equal(new[] { "a", "b", "a", "b", "a" }, steps);
-            }
-            finally
-            {
-                OperationModeSwitcher.SwitchThreadingOperationMode(OperationMode.NORMAL_OPERATION);
-                ThreadScheduler.ReleaseInstance();
-            }
+            });
         }
 
         [Fact]
         public void ThreadStartedByScheduledWorkJoinsTheRun()
         {
-            OperationModeSwitcher.SwitchThreadingOperationMode(OperationMode.UNITTEST_OPERATION);
-            try
+            InUnitTestOperation(() =>
             {
-                ThreadScheduler.ReleaseInstance();
                 List<string> steps = new();
                 ThreadWrapper c = new("c", () => { }, () => steps.Add("c"));
                 ThreadWrapper a = new("a", () => { }, () => { steps.Add("a"); c.Start(); });
@@ -120,12 +126,7 @@ namespace Welvirel.Tests
                 ThreadScheduler.Instance.Run(3);
 
                 Assert.Equal(new[] { "a", "a", "c" }, steps);
-            }
-            finally
-            {
-                OperationModeSwitcher.SwitchThreadingOperationMode(OperationMode.NORMAL_OPERATION);
-                ThreadScheduler.ReleaseInstance();
-            }
+            });
         }
 
         [Fact]
