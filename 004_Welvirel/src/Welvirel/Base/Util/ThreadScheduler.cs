@@ -14,7 +14,7 @@ namespace Welvirel.Base.Util
     /// </summary>
     public class ThreadScheduler
     {
-        private static ThreadScheduler s_threading;
+        private static ThreadScheduler s_instance;
         
         private Dictionary<String, UnitTestThread> m_scheduledThreads;
 
@@ -26,18 +26,18 @@ namespace Welvirel.Base.Util
             get
             {
                 // Lazy creation without locking; meant for single-threaded unit tests.
-                if (s_threading == null)
+                if (s_instance == null)
                 {
-                    s_threading = new ThreadScheduler();
+                    s_instance = new ThreadScheduler();
                 }
-                return s_threading;
+                return s_instance;
             }
         }
 
         public static void ReleaseInstance()
         {
             // Gives the next test an empty schedule; threads scheduled before are forgotten.
-            s_threading = null;
+            s_instance = null;
         }
 
         /// <summary>

@@ -14,9 +14,9 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro;
 internal class RemotingSerialPortLayer : DataSenderIfc
 {
     /// <summary>
-    /// Used as a byte threshold for the receive queue warning, not as a sleep duration.
+    /// Byte count in the receive queue above which a warning is written.
     /// </summary>
-    private const int SLEEP_TIME = 5000;
+    private const int RX_QUEUE_WARNING_SIZE = 5000;
     private SendReceiveRemotingQueueLayer m_upperLevelReceiver;
     public SendReceiveRemotingQueueLayer UpperLevelReceiver { get => m_upperLevelReceiver; set => m_upperLevelReceiver = value; }
     private SerialPort m_serialPort;
@@ -110,7 +110,7 @@ internal class RemotingSerialPortLayer : DataSenderIfc
             {
                 if (m_serialPort.IsOpen && m_serialPort.BytesToRead > 0)
                 {
-                    if (m_serialPort.BytesToRead > RemotingSerialPortLayer.SLEEP_TIME)
+                    if (m_serialPort.BytesToRead > RX_QUEUE_WARNING_SIZE)
                     {
                         DebugOutput.WriteDebugMessage($"Warning - {m_serialPort.BytesToRead} bytes in serial RX queue!", DebugLevel.Standard);
                     }

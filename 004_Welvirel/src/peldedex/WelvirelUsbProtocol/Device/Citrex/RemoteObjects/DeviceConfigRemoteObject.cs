@@ -661,9 +661,8 @@ public class DeviceConfigRemoteObject : RemoteObjectAbs, INotifyPropertyChanged
 
     protected override bool Serialize(Serializer serializer)
     {
-        // True only for a settings request, and used only to choose the debug message; the method
-        // always returns true.
-        bool sendEnabled = false;
+        // Used only to choose the debug message; the method always returns true.
+        bool isSettingsRequest = false;
 
         // the settings are received again
         SettingsReceived = false;
@@ -683,7 +682,7 @@ public class DeviceConfigRemoteObject : RemoteObjectAbs, INotifyPropertyChanged
         {
             case VM_REQUEST_SETTINGS:
                 // request values
-                sendEnabled = true;
+                isSettingsRequest = true;
                 break;
             case VM_SCALE_X_AXIS:
                 {
@@ -840,7 +839,7 @@ public class DeviceConfigRemoteObject : RemoteObjectAbs, INotifyPropertyChanged
 
         // Read by Deserialize to log the round-trip delay.
         m_timeStampSend = DateTime.UtcNow;
-        if (sendEnabled)
+        if (isSettingsRequest)
         {
             DebugOutput.WriteDebugMessage("device settings requested..", DebugLevel.Detail);
         }

@@ -27,7 +27,7 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
         private const float M3PERS_TO_LPERMIN = 60000;
         private const float LPERMIN_TO_M3PERS = 1f / 60000;
         private const float PA_TO_MBAR = 1f / 100;
-        private const float MBAR_TO_PAR = 100f;
+        private const float MBAR_TO_PA = 100f;
 
         private readonly RemotingServiceIfc m_remoting;
 
@@ -193,47 +193,47 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
 
         private TriggerConfig DeserializeTriggerConfigValues(Serializer serializer)
         {
-            byte part;
-            float part_f;
-            ushort part_us;
+            byte byteValue;
+            float level;
+            ushort delay;
 
             TriggerConfig config = new TriggerConfig();
 
-            serializer.Pop(out part);
-            config.Source = (EnumIdentifiers.TriggerSource)part;
-            serializer.Pop(out part);
-            config.StartSignal = (EnumIdentifiers.TriggerSignal)part;
-            serializer.Pop(out part);
-            config.StartEdge = (EnumIdentifiers.TriggerEdge)part;
+            serializer.Pop(out byteValue);
+            config.Source = (EnumIdentifiers.TriggerSource)byteValue;
+            serializer.Pop(out byteValue);
+            config.StartSignal = (EnumIdentifiers.TriggerSignal)byteValue;
+            serializer.Pop(out byteValue);
+            config.StartEdge = (EnumIdentifiers.TriggerEdge)byteValue;
             DebugOutput.WriteDebugMessage("start source " + config.Source.ToString() +
                 " signal " + config.StartSignal.ToString() +
                 " start edge " + config.StartEdge.ToString(), DebugLevel.Detail);
-            serializer.Pop(out part_f);
+            serializer.Pop(out level);
             // This is the reverse of the conversion in SerializeTriggerConfigValues. A flow of
             // 0.0005 m³/s × 60000 gives 30 L/min. Any non-flow signal is treated as pressure, so
             // 250 Pa / 100 gives 2.5 mbar.
             if (config.StartSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
-                part_f = part_f * M3PERS_TO_LPERMIN;
+                level = level * M3PERS_TO_LPERMIN;
             else
-                part_f = part_f * PA_TO_MBAR;
-            config.StartLevel = part_f;
-            serializer.Pop(out part_us);
-            config.StartDelay = part_us;
+                level = level * PA_TO_MBAR;
+            config.StartLevel = level;
+            serializer.Pop(out delay);
+            config.StartDelay = delay;
 
-            serializer.Pop(out part);
-            config.EndSignal = (EnumIdentifiers.TriggerSignal)part;
-            serializer.Pop(out part);
-            config.EndEdge = (EnumIdentifiers.TriggerEdge)part;
-            serializer.Pop(out part_f);
+            serializer.Pop(out byteValue);
+            config.EndSignal = (EnumIdentifiers.TriggerSignal)byteValue;
+            serializer.Pop(out byteValue);
+            config.EndEdge = (EnumIdentifiers.TriggerEdge)byteValue;
+            serializer.Pop(out level);
             // The end level is converted according to EndSignal, independently of the start
             // signal.
             if (config.EndSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
-                part_f = part_f * M3PERS_TO_LPERMIN;
+                level = level * M3PERS_TO_LPERMIN;
             else
-                part_f = part_f * PA_TO_MBAR;
-            config.EndLevel = part_f;
-            serializer.Pop(out part_us);
-            config.EndDelay = part_us;
+                level = level * PA_TO_MBAR;
+            config.EndLevel = level;
+            serializer.Pop(out delay);
+            config.EndDelay = delay;
 
             return config;
         }
@@ -248,37 +248,37 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             // signal, edge, level (float), delay (ushort), then end signal, edge, level and delay.
             // There is no end source. Deserialize pops the mode byte itself before calling that
             // method.
-            byte part = (byte)m_triggerMode;
-            serializer.Push(part);
-            part = (byte)configToSerialize.Source;
-            serializer.Push(part);
-            part = (byte)configToSerialize.StartSignal;
-            serializer.Push(part);
-            part = (byte)configToSerialize.StartEdge;
-            serializer.Push(part);
-            float part_f = configToSerialize.StartLevel;
+            byte byteValue = (byte)m_triggerMode;
+            serializer.Push(byteValue);
+            byteValue = (byte)configToSerialize.Source;
+            serializer.Push(byteValue);
+            byteValue = (byte)configToSerialize.StartSignal;
+            serializer.Push(byteValue);
+            byteValue = (byte)configToSerialize.StartEdge;
+            serializer.Push(byteValue);
+            float level = configToSerialize.StartLevel;
             // Levels go to the device in SI units. For flow, 30 L/min × 1/60000 gives 0.0005 m³/s.
             // Every other signal is taken as pressure, so 2.5 mbar × 100 gives 250 Pa.
             if (configToSerialize.StartSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
-                part_f = part_f * LPERMIN_TO_M3PERS;
+                level = level * LPERMIN_TO_M3PERS;
             else
-                part_f = part_f * MBAR_TO_PAR;
-            serializer.Push(part_f);
-            ushort part_us = configToSerialize.StartDelay;
-            serializer.Push(part_us);
+                level = level * MBAR_TO_PA;
+            serializer.Push(level);
+            ushort delay = configToSerialize.StartDelay;
+            serializer.Push(delay);
 
-            part = (byte)configToSerialize.EndSignal;
-            serializer.Push(part);
-            part = (byte)configToSerialize.EndEdge; ;
-            serializer.Push(part);
-            part_f = configToSerialize.EndLevel;
+            byteValue = (byte)configToSerialize.EndSignal;
+            serializer.Push(byteValue);
+            byteValue = (byte)configToSerialize.EndEdge;
+            serializer.Push(byteValue);
+            level = configToSerialize.EndLevel;
             if (configToSerialize.EndSignal == EnumIdentifiers.TriggerSignal.AIRWAY_FLOW)
-                part_f = part_f * LPERMIN_TO_M3PERS;
+                level = level * LPERMIN_TO_M3PERS;
             else
-                part_f = part_f * MBAR_TO_PAR;
-            serializer.Push(part_f);
-            part_us = configToSerialize.EndDelay;
-            serializer.Push(part_us);
+                level = level * MBAR_TO_PA;
+            serializer.Push(level);
+            delay = configToSerialize.EndDelay;
+            serializer.Push(delay);
         }
 
         private void Send()

@@ -36,16 +36,14 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
             serializer.Pop(out float rawPressureChannel);
             serializer.Pop(out float rawPressureHigh);
             serializer.Pop(out float rawVolume);
-            // The seventh field feeds UltraLowFlow below; the wire order must match the device,
-            // whatever the local name says.
-            serializer.Pop(out float rawIrmaDesflurane);
+            serializer.Pop(out float rawUltraLowFlow);
 
             // Scale factors are the same as in the full packet, so the same reading decodes to the
             // same value in both packets.
             PF300ProFastData fastData = new PF300ProFastData
             {
                 Flow = rawFlow * 60000f,
-                UltraLowFlow = rawIrmaDesflurane * 60000f,
+                UltraLowFlow = rawUltraLowFlow * 60000f,
                 PressureDiffLow = rawPressureDiffLow * 0.01f,
                 PressureDiffHigh = rawPressureDiffHigh * 0.01f,
                 PressureChannel = rawPressureChannel * 0.01f,
