@@ -109,29 +109,28 @@ namespace Welvirel.Base.Remoting.Impl {
 
     private void CallReceive(int remoteObjectId, Serializer serializer) {
       this.m_dictionaryLock.AcquireReaderLock(-1);
-      this.m_remoteObject = null;
       // The target and the serializer are handed to Call as its state, so a frame arriving before
       // a posted Call runs does not change what that Call delivers.
-      this.m_serializer = serializer;
+      RemoteObjectIfc remoteObject;
       // check the ui dictionary
-      bool isUiExecution = this.m_uiDictionary.TryGetValue(remoteObjectId, out this.m_remoteObject);
+      bool isUiExecution = this.m_uiDictionary.TryGetValue(remoteObjectId, out remoteObject);
       bool isReceiverExecution = false;
       // if not check receiver dictionary
       if (!isUiExecution) {
-        isReceiverExecution = this.m_receiverDictionary.TryGetValue(remoteObjectId, out this.m_remoteObject);
+        isReceiverExecution = this.m_receiverDictionary.TryGetValue(remoteObjectId, out remoteObject);
       }
       this.m_dictionaryLock.ReleaseReaderLock();
 
       if (isUiExecution) {
         // implementation for single ui thread
-        this.m_uiContext.Post(this.Call, Tuple.Create(this.m_remoteObject, this.m_serializer));
+        this.m_uiContext.Post(this.Call, Tuple.Create(remoteObject, serializer));
         return;
       }
 
       if (isReceiverExecution) {
         // Runs right here on the receiving thread, so OnReceive blocks any further reading until
         // it returns.
-        this.Call(Tuple.Create(this.m_remoteObject, this.m_serializer));
+        this.Call(Tuple.Create(remoteObject, serializer));
         return;
       }
     }
@@ -163,8 +162,6 @@ namespace Welvirel.Base.Remoting.Impl {
     private Dictionary<int, RemoteObjectIfc> m_receiverDictionary;
     private DataSenderIfc m_dataSender;
     private SynchronizationContext m_uiContext;
-    private RemoteObjectIfc m_remoteObject;
-    private Serializer m_serializer;
     #endregion
   }
 }

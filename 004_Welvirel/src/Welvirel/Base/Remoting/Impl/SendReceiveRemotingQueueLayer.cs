@@ -37,8 +37,6 @@ namespace Welvirel.Base.Remoting.Impl
         /// </summary>
         private DataReceiverIfc m_upperLevelReceiver;
 
-        private DataFrame m_sendDataFrame;
-        private DataFrame m_receiveDataFrame;
         /// <summary>
         /// Set sender of message. Sending data is initiated by upper levels (via SendData()). SendReceiveRemotingQueueLayer gets the data to
         /// be sent via SendData() and invokes m_sender.SendData().
@@ -155,10 +153,8 @@ namespace Welvirel.Base.Remoting.Impl
                 return;
             }
             // Checked before queueing, so nothing piles up while no lower level sender is set.
-            m_sendDataFrame = new DataFrame(sendData);
             // no clone necessary because derived object release the object itself
-            m_sendQueue.Enqueue(m_sendDataFrame);
-            m_sendDataFrame = null;
+            m_sendQueue.Enqueue(new DataFrame(sendData));
         }
 
         // interface for DataReceiverIfc
@@ -170,10 +166,8 @@ namespace Welvirel.Base.Remoting.Impl
             }
             // Checked before queueing, so incoming data is discarded while no upper level receiver
             // is set.
-            m_receiveDataFrame = new DataFrame(receivedBytes);
             // no clone necessary because derived object release the object itself
-            m_receiveQueue.Enqueue(m_receiveDataFrame);
-            m_receiveDataFrame = null;
+            m_receiveQueue.Enqueue(new DataFrame(receivedBytes));
         }
     }
 

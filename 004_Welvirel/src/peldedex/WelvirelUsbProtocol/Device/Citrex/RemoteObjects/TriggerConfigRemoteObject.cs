@@ -294,32 +294,15 @@ namespace peldedex.WelvirelUsbProtocol.Device.Citrex.RemoteObjects
 
             // The enums travel as single bytes, and the push order is the wire layout that
             // Deserialize expects back.
-            byte byteTmp = (byte) configToSerialize.Source;
-            serializer.Push(byteTmp);
-
-            byteTmp = (byte) configToSerialize.StartSignal;
-            serializer.Push(byteTmp);
-
-            byteTmp = (byte) configToSerialize.StartEdge;
-            serializer.Push(byteTmp);
-
-            float floatTmp = (float) configToSerialize.StartLevel;
-            serializer.Push(floatTmp);
-
-            ushort ushortTmp = configToSerialize.StartDelay;
-            serializer.Push(ushortTmp);
-
-            byteTmp = (byte) configToSerialize.EndSignal;
-            serializer.Push(byteTmp);
-
-            byteTmp = (byte) configToSerialize.EndEdge;
-            serializer.Push(byteTmp);
-
-            floatTmp = (float) configToSerialize.EndLevel;
-            serializer.Push(floatTmp);
-
-            ushortTmp = configToSerialize.EndDelay;
-            serializer.Push(ushortTmp);
+            serializer.Push((byte) configToSerialize.Source);
+            serializer.Push((byte) configToSerialize.StartSignal);
+            serializer.Push((byte) configToSerialize.StartEdge);
+            serializer.Push(configToSerialize.StartLevel);
+            serializer.Push(configToSerialize.StartDelay);
+            serializer.Push((byte) configToSerialize.EndSignal);
+            serializer.Push((byte) configToSerialize.EndEdge);
+            serializer.Push(configToSerialize.EndLevel);
+            serializer.Push(configToSerialize.EndDelay);
         }
 
         private void Send()

@@ -394,36 +394,21 @@ namespace peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects
         /// </summary>
         protected override bool Serialize(Serializer serializer)
         {
-            Byte byteReadBack;
-            Boolean booleanReadBack;
-            Single singleValue;
-
             // Every enum goes on the wire as a single byte, so enum values must stay within 0 to
             // 255.
-            byteReadBack = (Byte)DeviceVentilationParameterPressureSource;
-            serializer.Push(byteReadBack);
-            booleanReadBack = DynamicPressureCompensationEnabled;
-            serializer.Push(booleanReadBack);
-            byteReadBack = (Byte)DeviceFilterType;
-            serializer.Push(byteReadBack);
-            byteReadBack = (Byte)DeviceTriggerMode;
-            serializer.Push(byteReadBack);
-            byteReadBack = (Byte)DeviceGasType;
-            serializer.Push(byteReadBack);
-            byteReadBack = (Byte)DeviceVolumeStandard;
-            serializer.Push(byteReadBack);
-            singleValue = DeviceGasTypeOxygenConcentration;
-            serializer.Push(singleValue);
-            byteReadBack = (Byte)DeviceBaseFlowMode;
-            serializer.Push(byteReadBack);
+            serializer.Push((Byte)DeviceVentilationParameterPressureSource);
+            serializer.Push(DynamicPressureCompensationEnabled);
+            serializer.Push((Byte)DeviceFilterType);
+            serializer.Push((Byte)DeviceTriggerMode);
+            serializer.Push((Byte)DeviceGasType);
+            serializer.Push((Byte)DeviceVolumeStandard);
+            serializer.Push(DeviceGasTypeOxygenConcentration);
+            serializer.Push((Byte)DeviceBaseFlowMode);
             // The stored base flow value is 60000 times the value on the wire, so it is divided
             // here and multiplied again in Deserialize. For example, 30 is pushed as 0.0005.
-            singleValue = (DeviceBaseFlowValue / 60000);
-            serializer.Push(singleValue);
-            byteReadBack = (Byte)DeviceUlfGasType;
-            serializer.Push(byteReadBack);
-            byteReadBack = (Byte)DeviceUlfVolumeStandard;
-            serializer.Push(byteReadBack);
+            serializer.Push(DeviceBaseFlowValue / 60000);
+            serializer.Push((Byte)DeviceUlfGasType);
+            serializer.Push((Byte)DeviceUlfVolumeStandard);
 
             return true;
         }
