@@ -120,20 +120,20 @@ namespace Welvirel.Base.Util {
 
         private void CleanupWeakEvents()
         {
-            LinkedListNode<WeakReference> iterIdentifiable = m_weakEventListeners.First;
-            while (iterIdentifiable != null)
+            LinkedListNode<WeakReference> node = m_weakEventListeners.First;
+            while (node != null)
             {
-                if (!iterIdentifiable.Value.IsAlive)
+                if (!node.Value.IsAlive)
                 {
-                    LinkedListNode<WeakReference> iterIdentifiableTemp = iterIdentifiable.Next;
+                    LinkedListNode<WeakReference> nextNode = node.Next;
                     // The next node is saved first, because a removed node no longer links to the
                     // rest of the list.
-                    iterIdentifiable.List.Remove(iterIdentifiable);
-                    iterIdentifiable = iterIdentifiableTemp;
+                    node.List.Remove(node);
+                    node = nextNode;
                 }
                 else
                 {
-                    iterIdentifiable = iterIdentifiable.Next;
+                    node = node.Next;
                 }
             }
         }

@@ -83,13 +83,13 @@ namespace Welvirel.Base.Remoting.Impl {
         seqId = UInt16.MaxValue;
         return false;
       }
-      byte temp;
-      this.Remove(out temp);
-      byte temp2;
-      this.Remove(out temp2);
+      byte low;
+      this.Remove(out low);
+      byte high;
+      this.Remove(out high);
 
       // The last byte is removed first, so it is the low byte; this undoes AppendCID.
-      seqId = ByteWordUtil.GetWord(temp2, temp);
+      seqId = ByteWordUtil.GetWord(high, low);
       return true;
     }
 
