@@ -38,7 +38,7 @@ namespace SelnoRel.Device {
       // caller.
       Thread thread = new(() => {
         try {
-          m_citrexDevices = DevicePorts.GeCitrextDevices();
+          m_citrexDevices = DevicePorts.GetCitrexDevices();
         } catch (Exception e) {
           Debug.WriteLine(e.Message);
         }
@@ -58,8 +58,8 @@ namespace SelnoRel.Device {
       foreach (var item in m_citrexDevices) {
         // Once one path connects, the remaining paths are skipped, so the first path that connects
         // is the one used.
-        if (m_Citrex is not null && !m_Citrex!.IsConnected) {
-          m_Citrex!.Connect(item);
+        if (m_Citrex is not null && !m_Citrex.IsConnected) {
+          m_Citrex.Connect(item);
         }
       }
       return m_Citrex;
@@ -70,8 +70,8 @@ namespace SelnoRel.Device {
     /// </summary>
     public static void Disconnect() {
       try {
-        if (m_Citrex is not null && m_Citrex!.IsConnected) {
-          m_Citrex!.Disconnect();
+        if (m_Citrex is not null && m_Citrex.IsConnected) {
+          m_Citrex.Disconnect();
           // Blocks the caller for five seconds after each disconnect.
           Thread.Sleep(5000);
         }

@@ -69,7 +69,7 @@ namespace SelnoRel.Device {
 
     #region ConfigRemoteObject
     // Backing field for ViewModel property CitrexTriggerConfigRemoteObject.
-    private TriggerConfigRemoteObject m_CitrexTriggerSettingsRemoteObject;
+    private TriggerConfigRemoteObject m_CitrexTriggerConfigRemoteObject;
     // Backing field for ViewModel property CitrexDeviceConfigRemoteObject.
     private DeviceConfigRemoteObject m_CitrexDeviceConfigRemoteObject;
 
@@ -79,12 +79,12 @@ namespace SelnoRel.Device {
     public TriggerConfigRemoteObject CitrexTriggerConfigRemoteObject {
       // Both remote object fields have no initial value, so these getters return null until one is
       // assigned.
-      get => m_CitrexTriggerSettingsRemoteObject;
+      get => m_CitrexTriggerConfigRemoteObject;
       set {
         // Raises nothing when the new value is equal under !=, so assigning the same instance
         // again leaves bindings as they were.
-        if (m_CitrexTriggerSettingsRemoteObject != value) {
-          m_CitrexTriggerSettingsRemoteObject = value;
+        if (m_CitrexTriggerConfigRemoteObject != value) {
+          m_CitrexTriggerConfigRemoteObject = value;
           NotifyPropertyChanged("CitrexTriggerConfigRemoteObject");
         }
       }

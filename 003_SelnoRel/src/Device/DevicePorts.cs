@@ -20,11 +20,9 @@ namespace SelnoRel.Device
             // Keeps only ports whose transport opened and initialised; a null transport means the
             // port could not be opened.
             var available = serialPorts.Where(x => x.transport != null&&x.transport.IsInitialized()).Select(x=>x.name);
-      
-                var names = available.ToList();
-            return names;
+            return available.ToList();
         }
-        public static IEnumerable<string> GeCitrextDevices()
+        public static IEnumerable<string> GetCitrexDevices()
         {
             // Returns every serial port name without checking what device is attached to it.
             string[] portNames = SerialPort.GetPortNames();

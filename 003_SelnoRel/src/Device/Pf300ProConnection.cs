@@ -60,8 +60,8 @@ namespace SelnoRel.Device {
       foreach (var item in m_pf300ProDevices) {
         // Once IsConnected is true, the remaining paths are skipped, so the first path that
         // connects is kept. With no paths, the unconnected object is returned.
-        if (m_Pf300Pro is not null && !m_Pf300Pro!.IsConnected) {
-          m_Pf300Pro!.Connect(item);
+        if (m_Pf300Pro is not null && !m_Pf300Pro.IsConnected) {
+          m_Pf300Pro.Connect(item);
         }
       }
       return m_Pf300Pro;
@@ -72,8 +72,8 @@ namespace SelnoRel.Device {
     /// </summary>
     public static void Disconnect() {
       try {
-        if (m_Pf300Pro is not null && m_Pf300Pro!.IsConnected) {
-          m_Pf300Pro!.Disconnect();
+        if (m_Pf300Pro is not null && m_Pf300Pro.IsConnected) {
+          m_Pf300Pro.Disconnect();
         }
       } catch (Exception e) {
         Debug.WriteLine(e.Message);
