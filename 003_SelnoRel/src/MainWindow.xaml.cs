@@ -27,7 +27,7 @@ namespace SelnoRel
         /// <summary>
         /// Event handler for receiving device settings remote object events.
         /// </summary>
-        public EventHandler<DeviceSettingsRemoteObject> DeviceSettingsReceivedReceiveEvent;
+        public EventHandler<DeviceSettingsRemoteObject> DeviceSettingsRemoteObjectReceiveEvent;
 
         /// <summary>
         /// Event handler for receiving measurement settings remote object events.
@@ -115,10 +115,10 @@ namespace SelnoRel
                 // These events are raised from CheckSettingsReceived and
                 // CheckCitrexSettingsReceived. They must be registered before any device connects,
                 // or the first settings snapshot is lost.
-                TriggerConfigRemoteObjectReceiveEvent += OnTriggerConfigRemoteObjectEventReceiveEvent;
+                TriggerConfigRemoteObjectReceiveEvent += OnTriggerConfigRemoteObjectReceiveEvent;
 
                 TriggerSettingsRemoteObjectReceiveEvent += OnTriggerSettingsRemoteObjectReceiveEvent;
-                DeviceSettingsReceivedReceiveEvent += OnDeviceSettingsReceiveEvent;
+                DeviceSettingsRemoteObjectReceiveEvent += OnDeviceSettingsRemoteObjectReceiveEvent;
                 MeasurementSettingsRemoteObjectReceiveEvent += OnMeasurementSettingsRemoteObjectReceiveEvent;
             }
             catch (Exception ex)
@@ -146,10 +146,10 @@ namespace SelnoRel
             TriggerSettingsRemoteObjectReceiveEvent -= OnTriggerSettingsRemoteObjectReceiveEvent;
             // The window's own events are unhooked first. A late device callback during shutdown
             // then no longer fills the closing window.
-            DeviceSettingsReceivedReceiveEvent -= OnDeviceSettingsReceiveEvent;
+            DeviceSettingsRemoteObjectReceiveEvent -= OnDeviceSettingsRemoteObjectReceiveEvent;
             MeasurementSettingsRemoteObjectReceiveEvent -= OnMeasurementSettingsRemoteObjectReceiveEvent;
             DeviceConfigRemoteObjectReceiveEvent -= OnDeviceConfigRemoteObjectReceiveEvent;
-            TriggerConfigRemoteObjectReceiveEvent -= OnTriggerConfigRemoteObjectEventReceiveEvent;
+            TriggerConfigRemoteObjectReceiveEvent -= OnTriggerConfigRemoteObjectReceiveEvent;
 
             // Reset the device settings register flag.
             m_SettingsReceived = false;
@@ -348,7 +348,7 @@ namespace SelnoRel
         /// </summary>
         /// <param name="_">The event sender object.</param>
         /// <param name="deviceSettingsRemoteObject"> device setting remote object which is received</param>
-        private void OnDeviceSettingsReceiveEvent(object? _, DeviceSettingsRemoteObject? deviceSettingsRemoteObject)
+        private void OnDeviceSettingsRemoteObjectReceiveEvent(object? _, DeviceSettingsRemoteObject? deviceSettingsRemoteObject)
         {
             // Avoid processing if the event was triggered by the GUI.
             if (deviceSettingsRemoteObject != null && !m_activeSaving)
@@ -370,16 +370,16 @@ namespace SelnoRel
             }
         }
 
-        private void OnDeviceConfigRemoteObjectReceiveEvent(object? _, CitrexDeviceConfigRemoteObject? deviceConfigRemoteObjecte)
+        private void OnDeviceConfigRemoteObjectReceiveEvent(object? _, CitrexDeviceConfigRemoteObject? deviceConfigRemoteObject)
         {
             // Avoid processing if the event was triggered by the GUI.
-            if (deviceConfigRemoteObjecte != null && !m_activeSaving)
+            if (deviceConfigRemoteObject != null && !m_activeSaving)
             {
-                SetDeviceConfigRemoteObject(deviceConfigRemoteObjecte);
+                SetDeviceConfigRemoteObject(deviceConfigRemoteObject);
             }
         }
 
-        private void OnTriggerConfigRemoteObjectEventReceiveEvent(object? _, CitrexTriggerConfigRemoteObject? triggerConfigRemoteObject)
+        private void OnTriggerConfigRemoteObjectReceiveEvent(object? _, CitrexTriggerConfigRemoteObject? triggerConfigRemoteObject)
         {
             // Avoid processing if the event was triggered by the GUI.
             if (triggerConfigRemoteObject != null && !m_activeSaving)
@@ -431,11 +431,11 @@ namespace SelnoRel
             });
         }
 
-        private void SetDeviceConfigRemoteObject(CitrexDeviceConfigRemoteObject CitrexDeviceConfigRemoteObjecte)
+        private void SetDeviceConfigRemoteObject(CitrexDeviceConfigRemoteObject deviceConfigRemoteObject)
         {
             // For the Citrex, the device config holds the measurement, trigger-mode and device
             // options together. This one object therefore fills all three groups of the tab.
-            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject = CitrexDeviceConfigRemoteObjecte;
+            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject = deviceConfigRemoteObject;
             Dispatcher.Invoke(() =>
             {
                 CitrexVentilationParameterPressureSource.SelectedValue = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceVentilationParameterPressureSource.ToString();
@@ -450,8 +450,8 @@ namespace SelnoRel
                 CitrexTriggerMode.SelectedValue = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceTriggerMode.ToString();
                 CitrexAnalogOut1ValueModelId.SelectedValue = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceAnalogOut1ValueModelId.ToString();
                 CitrexAnalogOut2ValueModelId.SelectedValue = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceAnalogOut2ValueModelId.ToString();
-                CitrexOwnerName.Text = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceOwnerName.ToString();
-                CitrexCompanyName.Text = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceCompanyName.ToString();
+                CitrexOwnerName.Text = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceOwnerName;
+                CitrexCompanyName.Text = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceCompanyName;
                 CitrexGasTypeOxygenConcentration.Text = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceGasTypeOxygenConcentration.ToString();
                 CitrexBaseFlowValue.Text = m_content.CitrexSettings.CitrexDeviceConfigRemoteObject.DeviceBaseFlowValue.ToString();
                 // These options are bools, so they are assigned directly rather than matched by
@@ -628,7 +628,7 @@ namespace SelnoRel
             // Runs the handshake first, so the first change can also request the settings that are
             // still missing.
             CheckCitrexSettingsReceived();
-            SetCitrexTriggerSource((CitrexTriggerConfigRemoteObject)(sender));
+            SetCitrexTriggerSource((CitrexTriggerConfigRemoteObject)sender);
         }
 
         /// <summary>
@@ -646,7 +646,7 @@ namespace SelnoRel
                 return;
             }
             CheckCitrexSettingsReceived();
-            SetDeviceConfigRemoteObject((CitrexDeviceConfigRemoteObject)(sender));
+            SetDeviceConfigRemoteObject((CitrexDeviceConfigRemoteObject)sender);
         }
 
         /// <summary>
@@ -664,7 +664,7 @@ namespace SelnoRel
                 return;
             }
             CheckSettingsReceived();
-            SetMeasurementSettingsRemoteObject((MeasurementSettingsRemoteObject)(sender));
+            SetMeasurementSettingsRemoteObject((MeasurementSettingsRemoteObject)sender);
             
         }
         /// <summary>
@@ -683,7 +683,7 @@ namespace SelnoRel
             // Connecting both devices in one session means only the first snapshot of either
             // device goes through the handshake events.
             CheckSettingsReceived();
-            SetDeviceSettings((DeviceSettingsRemoteObject)(sender));
+            SetDeviceSettings((DeviceSettingsRemoteObject)sender);
         }
 
         /// <summary>
@@ -701,7 +701,7 @@ namespace SelnoRel
             CheckSettingsReceived();
             // The trigger view depends on the measurement settings already stored. If they arrive
             // later, the fields are filled on a later trigger change.
-            SetTriggerSource((TriggerSettingsRemoteObject)(sender));
+            SetTriggerSource((TriggerSettingsRemoteObject)sender);
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace SelnoRel
                 if (deviceSettingsRemoteObject.SettingsReceived)
                 {
                     m_SettingsReceived = true;
-                    DeviceSettingsReceivedReceiveEvent?.Invoke(this, deviceSettingsRemoteObject);
+                    DeviceSettingsRemoteObjectReceiveEvent?.Invoke(this, deviceSettingsRemoteObject);
                 }
             }
 
@@ -858,13 +858,13 @@ namespace SelnoRel
                 Dispatcher.Invoke(() =>
                 {
                     // Set the calibration mode.
-                    foreach (VolumeStandard calibration in Enum.GetValues(typeof(VolumeStandard)))
+                    foreach (VolumeStandard volumeStandard in Enum.GetValues(typeof(VolumeStandard)))
                     {
-                        if (calibration.ToString() == DeviceVolumeStandard.SelectedValue.ToString())
+                        if (volumeStandard.ToString() == DeviceVolumeStandard.SelectedValue.ToString())
                         {
                             // break stops at the first match. Enum names are unique, so at most one
                             // command is sent per setting.
-                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVolumeStandard(calibration);
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVolumeStandard(volumeStandard);
                             break;
                         }
                     }
@@ -909,11 +909,11 @@ namespace SelnoRel
                     }
 
                     // Set the ventilation parameter pressure source.
-                    foreach (Pf300ProVentilationParameterPressureSource Source in Enum.GetValues(typeof(Pf300ProVentilationParameterPressureSource)))
+                    foreach (Pf300ProVentilationParameterPressureSource pressureSource in Enum.GetValues(typeof(Pf300ProVentilationParameterPressureSource)))
                     {
-                        if (Source.ToString() == DeviceVentilationParameterPressureSource.SelectedValue.ToString())
+                        if (pressureSource.ToString() == DeviceVentilationParameterPressureSource.SelectedValue.ToString())
                         {
-                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVentilationParameterPressureSource(Source);
+                            m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendVentilationParameterPressureSource(pressureSource);
                             break;
                         }
                     }
@@ -961,55 +961,55 @@ namespace SelnoRel
             {
                 // There is no break here, so every value is compared. With unique names, this
                 // still sends the trigger mode at most once.
-                foreach (TriggerMode TriggerModes in Enum.GetValues(typeof(TriggerMode)))
+                foreach (TriggerMode triggerMode in Enum.GetValues(typeof(TriggerMode)))
                 {
-                    if (TriggerModes.ToString() == DeviceTriggerMode.SelectedValue.ToString())
+                    if (triggerMode.ToString() == DeviceTriggerMode.SelectedValue.ToString())
                     {
-                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendTriggerMode(TriggerModes);
+                        m_content!.Pf300ProSettings.MeasurementSettingsRemoteObject?.SendTriggerMode(triggerMode);
                     }
                 }
                 // SET TRIGGER SOURCE
-                TriggerSource inter = TriggerSource.FLAG;
-                foreach (TriggerSource TriggerSources in Enum.GetValues(typeof(TriggerSource)))
+                TriggerSource triggerSource = TriggerSource.FLAG;
+                foreach (TriggerSource source in Enum.GetValues(typeof(TriggerSource)))
                 {
-                    if (TriggerSources.ToString() == DeviceTriggerSource.SelectedValue.ToString())
+                    if (source.ToString() == DeviceTriggerSource.SelectedValue.ToString())
                     {
-                        inter = TriggerSources;
+                        triggerSource = source;
                     }
                 }
 
                 // SET TRIGGER start
-                TriggerSignal In = TriggerSignal.AIRWAY_FLOW;
+                TriggerSignal startSignal = TriggerSignal.AIRWAY_FLOW;
                 // Start and end signal both default to AIRWAY_FLOW if the selection matches no
                 // enum name.
-                TriggerSignal outter = TriggerSignal.AIRWAY_FLOW;
-                foreach (TriggerSignal signalStart in Enum.GetValues(typeof(TriggerSignal)))
+                TriggerSignal endSignal = TriggerSignal.AIRWAY_FLOW;
+                foreach (TriggerSignal signal in Enum.GetValues(typeof(TriggerSignal)))
                 {
-                    if (signalStart.ToString() == DeviceTriggerStartSignal.SelectedValue.ToString()) { In = signalStart; }
-                    if (signalStart.ToString() == DeviceTriggerEndSignal.SelectedValue.ToString()) { outter = signalStart; }
+                    if (signal.ToString() == DeviceTriggerStartSignal.SelectedValue.ToString()) { startSignal = signal; }
+                    if (signal.ToString() == DeviceTriggerEndSignal.SelectedValue.ToString()) { endSignal = signal; }
 
                 }
 
                 // SET TRIGGER EDGE
-                TriggerEdge inEdge = TriggerEdge.Rising;
+                TriggerEdge startEdge = TriggerEdge.Rising;
                 // The start edge defaults to Rising and the end edge to Falling when nothing
                 // matches.
-                TriggerEdge outEdge = TriggerEdge.Falling;
+                TriggerEdge endEdge = TriggerEdge.Falling;
                 foreach (TriggerEdge edge in Enum.GetValues(typeof(TriggerEdge)))
                 {
-                    if (edge.ToString() == DeviceTriggerStartEdge.SelectedValue.ToString()) { inEdge = edge; }
-                    if (edge.ToString() == DeviceTriggerEndEdge.SelectedValue.ToString()) { outEdge = edge; }
+                    if (edge.ToString() == DeviceTriggerStartEdge.SelectedValue.ToString()) { startEdge = edge; }
+                    if (edge.ToString() == DeviceTriggerEndEdge.SelectedValue.ToString()) { endEdge = edge; }
                 }
 
                 // Levels are parsed as float and delays as ushort. A delay that is negative or
                 // above 65535 throws OverflowException before anything is sent.
-                TriggerConfig triggerConfig = new(inter,
-                                 In,
-                                 inEdge,
+                TriggerConfig triggerConfig = new(triggerSource,
+                                 startSignal,
+                                 startEdge,
                                  float.Parse(DeviceTriggerStartLevel.Text),
                                  ushort.Parse(DeviceTriggerStartDelay.Text),
-                                 outter,
-                                 outEdge,
+                                 endSignal,
+                                 endEdge,
                                  float.Parse(DeviceTriggerEndLevel.Text),
                                  ushort.Parse(DeviceTriggerEndDelay.Text));
 
@@ -1077,51 +1077,51 @@ namespace SelnoRel
 
             void Callback()
             {
-                foreach (TriggerMode TriggerModes in Enum.GetValues(typeof(TriggerMode)))
+                foreach (TriggerMode triggerMode in Enum.GetValues(typeof(TriggerMode)))
                 {
-                    if (TriggerModes.ToString() == CitrexTriggerMode.SelectedValue.ToString())
+                    if (triggerMode.ToString() == CitrexTriggerMode.SelectedValue.ToString())
                     {
                         // The mode goes into the device config, because the Citrex keeps the
                         // trigger mode there and not in the trigger config.
-                        m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendTriggerMode(TriggerModes);
+                        m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendTriggerMode(triggerMode);
                     }
                 }
                 // SET TRIGGER SOURCE
-                TriggerSource inter = TriggerSource.FLAG;
-                foreach (TriggerSource TriggerSources in Enum.GetValues(typeof(TriggerSource)))
+                TriggerSource triggerSource = TriggerSource.FLAG;
+                foreach (TriggerSource source in Enum.GetValues(typeof(TriggerSource)))
                 {
-                    if (TriggerSources.ToString() == CitrexTriggerSource.SelectedValue.ToString())
+                    if (source.ToString() == CitrexTriggerSource.SelectedValue.ToString())
                     {
-                        inter = TriggerSources;
+                        triggerSource = source;
                     }
                 }
 
                 // SET TRIGGER start
-                TriggerSignal In = TriggerSignal.AIRWAY_FLOW;
-                TriggerSignal outter = TriggerSignal.AIRWAY_FLOW;
-                foreach (TriggerSignal signalStart in Enum.GetValues(typeof(TriggerSignal)))
+                TriggerSignal startSignal = TriggerSignal.AIRWAY_FLOW;
+                TriggerSignal endSignal = TriggerSignal.AIRWAY_FLOW;
+                foreach (TriggerSignal signal in Enum.GetValues(typeof(TriggerSignal)))
                 {
-                    if (signalStart.ToString() == CitrexTriggerStartSignal.SelectedValue.ToString()) { In = signalStart; }
-                    if (signalStart.ToString() == CitrexTriggerEndSignal.SelectedValue.ToString()) { outter = signalStart; }
+                    if (signal.ToString() == CitrexTriggerStartSignal.SelectedValue.ToString()) { startSignal = signal; }
+                    if (signal.ToString() == CitrexTriggerEndSignal.SelectedValue.ToString()) { endSignal = signal; }
 
                 }
 
                 // SET TRIGGER EDGE
-                TriggerEdge inEdge = TriggerEdge.Rising;
-                TriggerEdge outEdge = TriggerEdge.Falling;
+                TriggerEdge startEdge = TriggerEdge.Rising;
+                TriggerEdge endEdge = TriggerEdge.Falling;
                 foreach (TriggerEdge edge in Enum.GetValues(typeof(TriggerEdge)))
                 {
-                    if (edge.ToString() == CitrexTriggerStartEdge.SelectedValue.ToString()) { inEdge = edge; }
-                    if (edge.ToString() == CitrexTriggerEndEdge.SelectedValue.ToString()) { outEdge = edge; }
+                    if (edge.ToString() == CitrexTriggerStartEdge.SelectedValue.ToString()) { startEdge = edge; }
+                    if (edge.ToString() == CitrexTriggerEndEdge.SelectedValue.ToString()) { endEdge = edge; }
                 }
 
-                TriggerConfig triggerConfig = new(inter,
-                                 In,
-                                 inEdge,
+                TriggerConfig triggerConfig = new(triggerSource,
+                                 startSignal,
+                                 startEdge,
                                  float.Parse(CitrexTriggerStartLevel.Text),
                                  ushort.Parse(CitrexTriggerStartDelay.Text),
-                                 outter,
-                                 outEdge,
+                                 endSignal,
+                                 endEdge,
                                  float.Parse(CitrexTriggerEndLevel.Text),
                                  ushort.Parse(CitrexTriggerEndDelay.Text));
 
@@ -1130,14 +1130,14 @@ namespace SelnoRel
                 m_activeSaving = false;
                 // A missing selection falls back to ADULT, so a trigger block is always sent to
                 // one of the slots unless NO_TRIGGER is selected.
-                var TriggerMod = ((CitrexTriggerMode.SelectedValue == null) ? TriggerMode.ADULT : CitrexTriggerMode.SelectedValue).ToString();
-                if (TriggerMod == null)
+                var triggerModeName = ((CitrexTriggerMode.SelectedValue == null) ? TriggerMode.ADULT : CitrexTriggerMode.SelectedValue).ToString();
+                if (triggerModeName == null)
                 {
-                    TriggerMod = TriggerMode.ADULT.ToString("G");
+                    triggerModeName = TriggerMode.ADULT.ToString("G");
                 }
                 // Enum.Parse matches the enum name, and that name is also what the ComboBox items
                 // display.
-                switch (Enum.Parse(typeof(TriggerMode), TriggerMod))
+                switch (Enum.Parse(typeof(TriggerMode), triggerModeName))
                 {
                     case TriggerMode.NO_TRIGGER:
                         break;
@@ -1225,14 +1225,14 @@ namespace SelnoRel
                     }
                     // Set the ventilation parameter pressure source.
 
-                    foreach (CitrexVentilationParameterPressureSource VentilationParameterPressureSource in Enum.GetValues(typeof(CitrexVentilationParameterPressureSource)))
+                    foreach (CitrexVentilationParameterPressureSource pressureSource in Enum.GetValues(typeof(CitrexVentilationParameterPressureSource)))
                     {
-                        if (VentilationParameterPressureSource.ToString() == CitrexVentilationParameterPressureSource.SelectedValue.ToString())
+                        if (pressureSource.ToString() == CitrexVentilationParameterPressureSource.SelectedValue.ToString())
                         {
                             // Cleared inside the match, just before the last command, so the echo
                             // of the pressure source change refreshes the whole form.
                             m_activeSaving = false;
-                            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendVentilationParameterPressureSource(VentilationParameterPressureSource);
+                            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendVentilationParameterPressureSource(pressureSource);
                         }
                     }
                 });
@@ -1269,16 +1269,16 @@ namespace SelnoRel
 
                     // One pass over the enum serves both analog outputs. Each output gets its own
                     // match, so both may be sent in the same pass, and with the same value.
-                    foreach (AnalogOutValueModelId outValueModelIdId in Enum.GetValues(typeof(AnalogOutValueModelId)))
+                    foreach (AnalogOutValueModelId valueModelId in Enum.GetValues(typeof(AnalogOutValueModelId)))
                     {
-                        if (outValueModelIdId.ToString() == CitrexAnalogOut1ValueModelId.SelectedValue.ToString())
+                        if (valueModelId.ToString() == CitrexAnalogOut1ValueModelId.SelectedValue.ToString())
                         {
-                            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendAnalogOut1ValueModelId(outValueModelIdId);
+                            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendAnalogOut1ValueModelId(valueModelId);
                         }
 
-                        if (outValueModelIdId.ToString() == CitrexAnalogOut2ValueModelId.SelectedValue.ToString())
+                        if (valueModelId.ToString() == CitrexAnalogOut2ValueModelId.SelectedValue.ToString())
                         {
-                            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendAnalogOut2ValueModelId(outValueModelIdId);
+                            m_content!.CitrexSettings.CitrexDeviceConfigRemoteObject?.SendAnalogOut2ValueModelId(valueModelId);
                         }
 
                     }
