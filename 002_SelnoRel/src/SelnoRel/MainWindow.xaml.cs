@@ -14,7 +14,7 @@ namespace SelnoRel
         /// they are plain delegate fields, so assigning one replaces any handler already set.
         /// </summary>
         public System.EventHandler<peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects.TriggerSettingsRemoteObject> TriggerSettingsRemoteObjectReceiveEvent;
-        public System.EventHandler<peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects.DeviceSettingsRemoteObject> DeviceSettingsReceivedReceiveEvent;
+        public System.EventHandler<peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects.DeviceSettingsRemoteObject> DeviceSettingsRemoteObjectReceiveEvent;
         public System.EventHandler<peldedex.WelvirelUsbProtocol.Device.PF300Pro.RemoteObjects.MeasurementSettingsRemoteObject> MeasurementSettingsRemoteObjectReceiveEvent;
         public System.EventHandler<peldedex.WelvirelUsbProtocol.Device.Citrex.RemoteObjects.DeviceConfigRemoteObject> DeviceConfigRemoteObjectReceiveEvent;
         public System.EventHandler<peldedex.WelvirelUsbProtocol.Device.Citrex.RemoteObjects.TriggerConfigRemoteObject> TriggerConfigRemoteObjectReceiveEvent;

@@ -28,7 +28,7 @@ namespace SelnoRel.Device
             return deviceIdTable;
         }
 
-        public static IEnumerable<string> GeCitrextDevices()
+        public static IEnumerable<string> GetCitrexDevices()
         {
             List<string> deviceIdTable = new List<string>();
             {
