@@ -15,7 +15,7 @@ namespace SelnoRel
         /// </summary>
         public EventHandler<TriggerSettingsRemoteObject>? TriggerSettingsRemoteObjectReceiveEvent;
 
-        public EventHandler<DeviceSettingsRemoteObject>? DeviceSettingsReceivedReceiveEvent;
+        public EventHandler<DeviceSettingsRemoteObject>? DeviceSettingsRemoteObjectReceiveEvent;
 
         public EventHandler<MeasurementSettingsRemoteObject>? MeasurementSettingsRemoteObjectReceiveEvent;
 

@@ -153,37 +153,35 @@ namespace SelnoRel.Device
         {
             get
             {
-                // The backing field is named pF300FastAllData but holds the fast data, not the
-                // all-data snapshot.
-                return pF300FastAllData;
+                return pF300ProFastData;
             }
             set
             {
-                if (value != pF300FastAllData)
+                if (value != pF300ProFastData)
                 {
-                    pF300FastAllData = value;
+                    pF300ProFastData = value;
                     NotifyPropertyChanged();
                 }
             }
         }
-        private PF300ProFastData pF300FastAllData = PF300ProFastData.DefaultValue;
+        private PF300ProFastData pF300ProFastData = PF300ProFastData.DefaultValue;
 
         public PF300ProIrmaData PF300ProIrmaData
         {
             get
             {
-                return pf300IrmaData;
+                return pF300ProIrmaData;
             }
             set
             {
-                if (value != pf300IrmaData)
+                if (value != pF300ProIrmaData)
                 {
-                    pf300IrmaData = value;
+                    pF300ProIrmaData = value;
                     NotifyPropertyChanged();
                 }
             }
         }
-        private PF300ProIrmaData pf300IrmaData = PF300ProIrmaData.DefaultValue;
+        private PF300ProIrmaData pF300ProIrmaData = PF300ProIrmaData.DefaultValue;
 
         /// <summary>
         /// Called with no argument, so CallerMemberName supplies the setter's property name.
